@@ -1,0 +1,11 @@
+namespace AccessControl.Data.Model;
+
+/// <summary>
+/// Values are implicit, 0 to 2, so reordering changes stored numbers.
+/// </summary>
+public enum BarcodeType : int
+{
+    SOLD_BY_SEE,
+    HELD,
+    IMPORT,
+}

@@ -1,0 +1,10 @@
+namespace AccessControl.ViewModels.Collections;
+
+public interface IIncrementalSource<TItem>
+{
+    /// <summary>
+    /// Returns the total row count along with one page, so the caller can tell when no pages
+    /// remain.
+    /// </summary>
+    Task<(int totalRows, IEnumerable<TItem> pagedItems)> GetPagedItemsAsync(int pageIndex, int pageSize, CancellationToken cancellationToken);
+}

@@ -1,0 +1,12 @@
+#pragma warning disable 1591
+
+namespace DorvoTia.Maui
+{
+	public class Resource : _Microsoft.Android.Resource.Designer.Resource
+	{
+		public Resource()
+		{
+		}
+	}
+}
+#pragma warning restore 1591
