@@ -8,4 +8,9 @@ public enum BarcodeType : int
     SOLD_BY_SEE,
     HELD,
     IMPORT,
+    Default = SOLD_BY_SEE,
+    OnHold = HELD,
+    HoldTag = HELD,
+    Imported = IMPORT,
+    External = IMPORT,
 }

@@ -1,0 +1,8 @@
+namespace AccessControl.Data.Model;
+
+public class Language
+{
+    public string Code { get; set; }
+
+    public string Name { get; set; }
+}
