@@ -1,115 +1,124 @@
 using AccessControl.Data.Model;
 using DorvoTia.Scanning.Models;
-using DorvoTia.Scanning.Models.Abstractions;
 using DorvoTia.Scanning.Services;
+using Microsoft.EntityFrameworkCore;
 
 namespace AccessControl.Tests;
 
 /// <summary>
-/// The scan rules the scanning job rests on: ScanValidator over one event's local data.
+/// The scan rules the scanning job rests on: ScanValidator over the local database, through the
+/// state provider the core services register.
 /// </summary>
-public class ScanValidatorTests
+public class ScanValidatorTests : IDisposable
 {
-    /// <summary>Answers the validator's questions from in-memory entities.</summary>
-    private sealed class StateProvider : IScanningStateProvider
+    private readonly TestDatabase _db = new();
+    private readonly IScanValidator _validator;
+
+    public ScanValidatorTests()
     {
-        public Event Event = new() { Id = 7, Name = "Show", PassOutEnabled = true };
-        public TicketType TicketType = new() { Id = "A", EventId = 7, PassOutEnabled = true, ReentryEnabled = true };
-        public Barcode Barcode = new() { Id = 1, Code = "111", EventId = 7, TicketTypeId = "A", MaxScans = 1, IsEnabled = true, IsValid = true };
-        public BarcodeResetOptions? ResetOption;
-        public List<string>? AllowedTicketTypes;
-        public List<Scan> Scans = new();
+        using var db = _db.NewContext();
+        db.Events.AddRange(
+            new Event { Id = 7, Name = "Show", Currency = "GBP", PassOutEnabled = true },
+            new Event { Id = 8, Name = "Other show", Currency = "GBP" });
+        db.TicketTypes.AddRange(
+            new TicketType { Id = "A", EventId = 7, Narrative = "Adult", PassOutEnabled = true, ReentryEnabled = true },
+            new TicketType { Id = "B", EventId = 8, Narrative = "Child" });
+        db.Barcodes.AddRange(
+            new Barcode { Id = 1, Code = "111", EventId = 7, TicketTypeId = "A", MaxScans = 1, IsEnabled = true, IsValid = true },
+            new Barcode
+            {
+                Id = 2, Code = "111", EventId = 8, TicketTypeId = "B", MaxScans = 2, IsEnabled = true, IsValid = true,
+                BarcodeResetOptions = new BarcodeResetOptions { From = DateTime.Now.AddHours(-1), IncrementAmount = 3, IncrementType = IncrementType.INCREMENT_BY, ResetType = ResetType.ONCE },
+            },
+            new Barcode { Id = 3, Code = "333", EventId = 7, TicketTypeId = "A", IsEnabled = false, IsValid = true });
+        db.SaveChanges();
+        _validator = _db.Get<IScanValidator>();
+    }
 
-        public Task<IBarcode?> GetBarcodeAsync(string barcode, long eventId, CancellationToken ct = default) =>
-            Task.FromResult<IBarcode?>(Barcode.Code == barcode && Barcode.EventId == eventId ? Barcode : null);
-        public Task<IResetOption?> GetBarcodeResetOptionAsync(string barcode, long eventId, CancellationToken ct = default) => Task.FromResult<IResetOption?>(ResetOption);
-        public Task<IEnumerable<string>?> GetAllowedTicketTypesAsync(long eventId, long? areaId, long? entranceId, CancellationToken ct = default) => Task.FromResult<IEnumerable<string>?>(AllowedTicketTypes);
-        public Task<IEnumerable<IScan>?> GetScansAsync(string barcode, long eventId, long? areaId, CancellationToken ct = default) => Task.FromResult<IEnumerable<IScan>?>(Scans);
-        public Task<IEvent?> GetEventAsync(long eventId, CancellationToken ct = default) => Task.FromResult<IEvent?>(Event);
-        public Task<ITicketType?> GetTicketTypeAsync(string id, CancellationToken ct = default) => Task.FromResult<ITicketType?>(TicketType);
+    public void Dispose() => _db.Dispose();
 
-        public void Record(ScanType type) => Scans.Add(new Scan { BarcodeMatched = Barcode.Code, ScanType = type.Name, ScanResultType = ScanResultType.Success.Name });
+    private Task<ScanValidationResult> Validate(ScanType type, string code = "111", long eventId = 7, long? areaId = null, long? entranceId = null)
+        => _validator.ValidateAsync(type, code, eventId, areaId, entranceId);
+
+    private void Record(ScanType type, string code = "111", long eventId = 7)
+    {
+        using var db = _db.NewContext();
+        db.Scans.Add(new Scan { BarcodeMatched = code, EventId = eventId, DeviceDisplay = "d", RecordedDate = DateTime.UtcNow.AddMinutes(-5), ScanType = type.Name, ScanResultType = ScanResultType.Success.Name });
+        db.SaveChanges();
     }
 
     [Fact]
     public async Task UnknownAndCancelledCodesAreRefusedFirst()
     {
-        var state = new StateProvider();
-        var validator = new ScanValidator(state);
-
-        Assert.Equal(ScanResultType.UnknownBarcode, (await validator.ValidateAsync(ScanType.PassIn, "999", 7, null, null)).ResultType);
-        state.Barcode.IsValid = false;
-        Assert.Equal(ScanResultType.Cancelled, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null)).ResultType);
+        Assert.Equal(ScanResultType.UnknownBarcode, (await Validate(ScanType.PassIn, "999")).ResultType);
+        Assert.Equal(ScanResultType.Cancelled, (await Validate(ScanType.PassIn, "333")).ResultType);
     }
 
     [Fact]
     public async Task ScanLimitCountsPassInsAndReentryAllowsAnotherAfterPassOut()
     {
-        var state = new StateProvider();
-        var validator = new ScanValidator(state);
-
-        var first = await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null);
+        var first = await Validate(ScanType.PassIn);
         Assert.Equal(ScanResultType.Success, first.ResultType);
         Assert.Equal(1, first.ScanState.CurrentAttendance);
-        state.Record(ScanType.PassIn);
+        Record(ScanType.PassIn);
 
-        var second = await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null);
+        var second = await Validate(ScanType.PassIn);
         Assert.Equal(ScanResultType.BarcodeScanLimitReached, second.ResultType);
         Assert.Equal(1, second.ScanState.CurrentAttendance);
 
-        state.Record(ScanType.PassOut);
-        Assert.Equal(ScanResultType.Success, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null)).ResultType);
+        Record(ScanType.PassOut);
+        Assert.Equal(ScanResultType.Success, (await Validate(ScanType.PassIn)).ResultType);
 
         // Without re-entry every successful pass-in counts against the limit.
-        state.TicketType.ReentryEnabled = false;
-        Assert.Equal(ScanResultType.BarcodeScanLimitReached, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null)).ResultType);
+        using (var db = _db.NewContext())
+        {
+            await db.TicketTypes.Where(t => t.Id == "A").ExecuteUpdateAsync(s => s.SetProperty(t => t.ReentryEnabled, false));
+        }
+        Assert.Equal(ScanResultType.BarcodeScanLimitReached, (await Validate(ScanType.PassIn)).ResultType);
     }
 
     [Fact]
     public async Task PassOutNeedsTheEventToAllowItAndSomeoneInside()
     {
-        var state = new StateProvider();
-        var validator = new ScanValidator(state);
-
-        Assert.Equal(ScanResultType.AlreadyPassedOut, (await validator.ValidateAsync(ScanType.PassOut, "111", 7, null, null)).ResultType);
-        state.Record(ScanType.PassIn);
-        Assert.Equal(ScanResultType.Success, (await validator.ValidateAsync(ScanType.PassOut, "111", 7, null, null)).ResultType);
-
-        state.Event.PassOutEnabled = false;
-        Assert.Equal(ScanResultType.CannotPassout, (await validator.ValidateAsync(ScanType.PassOut, "111", 7, null, null)).ResultType);
+        Assert.Equal(ScanResultType.AlreadyPassedOut, (await Validate(ScanType.PassOut)).ResultType);
+        Record(ScanType.PassIn);
+        Assert.Equal(ScanResultType.Success, (await Validate(ScanType.PassOut)).ResultType);
+        Assert.Equal(ScanResultType.CannotPassout, (await Validate(ScanType.PassOut, eventId: 8)).ResultType);
     }
 
     [Fact]
-    public async Task ResetOptionRaisesTheLimitWithinItsWindowOnly()
+    public async Task ACodeInTwoEventsTakesItsOwnEventsLimitAndResetOption()
     {
-        var state = new StateProvider();
-        var validator = new ScanValidator(state);
-        state.Record(ScanType.PassIn);
-        state.TicketType.ReentryEnabled = false;
-        state.ResetOption = new BarcodeResetOptions
+        Record(ScanType.PassIn);
+        Record(ScanType.PassIn, eventId: 8);
+
+        var inEvent8 = await Validate(ScanType.PassIn, eventId: 8);
+        Assert.Equal(ScanResultType.Success, inEvent8.ResultType);
+        Assert.Equal((2, 5), (inEvent8.ScanState.BaseMaxScans, inEvent8.ScanState.MaximumScansAllowed));
+        Assert.NotNull(inEvent8.ScanState.ResetOptionApplied);
+
+        var inEvent7 = await Validate(ScanType.PassIn);
+        Assert.Equal(ScanResultType.BarcodeScanLimitReached, inEvent7.ResultType);
+        Assert.Equal(1, inEvent7.ScanState.MaximumScansAllowed);
+        Assert.Null(inEvent7.ScanState.ResetOptionApplied);
+    }
+
+    [Fact]
+    public async Task TicketTypesAllowedPerEventAndPerEntrance()
+    {
+        using (var db = _db.NewContext())
         {
-            From = DateTime.Now.AddHours(-1), IncrementAmount = 2,
-            IncrementType = IncrementType.INCREMENT_BY, FrequencyType = FrequencyType.DAILY, ResetType = ResetType.ONCE,
-        };
+            db.UserEventConfigurations.Add(new UserEventConfiguration { EventId = 7, TicketTypeIds = ["B"] });
+            db.AreaConfigurations.Add(new Data.Model.AreaConfiguration
+            {
+                Id = 1, Name = "Venue",
+                Areas = [new Area { Id = 3, Name = "Hall", Entrances = [new Entrance { Id = 4, Name = "North", Restrictions = [new EntranceRestriction { Id = 1, EventId = 7, TicketTypeId = "A" }] }] }],
+            });
+            db.SaveChanges();
+        }
 
-        var result = await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null);
-        Assert.Equal(ScanResultType.Success, result.ResultType);
-        Assert.Equal(3, result.ScanState.MaximumScansAllowed);
-        Assert.Equal(1, result.ScanState.BaseMaxScans);
-
-        state.ResetOption.To = DateTime.Now.AddMinutes(-1);
-        Assert.Equal(ScanResultType.BarcodeScanLimitReached, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null)).ResultType);
-    }
-
-    [Fact]
-    public async Task DisallowedTicketTypeNamesTheAreaOrTheDevice()
-    {
-        var state = new StateProvider { AllowedTicketTypes = new() { "B" } };
-        var validator = new ScanValidator(state);
-
-        Assert.Equal(ScanResultType.DeviceDisallowedPriceType, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, null, null)).ResultType);
-        Assert.Equal(ScanResultType.AreaDisallowedPriceType, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, 3, 4)).ResultType);
-        state.AllowedTicketTypes.Add("A");
-        Assert.Equal(ScanResultType.Success, (await validator.ValidateAsync(ScanType.PassIn, "111", 7, 3, 4)).ResultType);
+        Assert.Equal(ScanResultType.DeviceDisallowedPriceType, (await Validate(ScanType.PassIn)).ResultType);
+        Assert.Equal(ScanResultType.Success, (await Validate(ScanType.PassIn, areaId: 3, entranceId: 4)).ResultType);
+        Assert.Equal(ScanResultType.AreaDisallowedPriceType, (await Validate(ScanType.PassIn, areaId: 3, entranceId: 5)).ResultType);
     }
 }

@@ -8,7 +8,7 @@ namespace AccessControl.Core.Providers
     /// </summary>
     public class PercentageProgressProvider : IPercentageProgressProvider
     {
-        public (double remainingPercentage, double totalPercentagePerPage, double totalOrderPercentage, double seeBarcodesPercentage, double externalBarcodesPercentage, double ticketScansPercentage) DecideIncrements(
+        public (double startPercentage, double eventMetaDataIncrement, double orderIncrement, double seeBarcodeIncrement, double externalBarcodeIncrement, double scanIncrement) DecideIncrements(
             int totalOrders,
             int seeBarcodes,
             int externalBarcodes,

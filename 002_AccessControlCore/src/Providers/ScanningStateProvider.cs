@@ -44,7 +44,7 @@ namespace AccessControl.Core.Providers
             var result = await _appDbContext.Barcodes
                 .Include(x => x.BarcodeResetOptions)
                 .AsNoTracking()
-                .FirstOrDefaultAsync(x => x.Code == barcode, cancellationToken);
+                .FirstOrDefaultAsync(x => x.Code == barcode && x.EventId == eventId, cancellationToken);
 
             return result?.BarcodeResetOptions;
         }

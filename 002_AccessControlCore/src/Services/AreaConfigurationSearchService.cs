@@ -1,6 +1,7 @@
 using FluentResults;
 using AccessControl.Core.Services.Interfaces;
 using AccessControl.Resources.Services;
+using Error = AccessControl.Resources.Services.Error;
 using Microsoft.Extensions.Logging;
 using DorvoTia.ApiClient.AccessControl;
 using System;

@@ -1,13 +1,12 @@
-using AccessControl.Core.AutoMapperConfiguration;
 using AccessControl.Core.Providers.Interfaces;
 using AccessControl.Core.Services.Interfaces;
 using AccessControl.Data.Access.DatabaseContext;
 using AccessControl.Data.Model;
 using AccessControl.Resources.Services;
+using Error = AccessControl.Resources.Services.Error;
 using FluentResults;
 using Microsoft.Extensions.Logging;
 using DorvoTia.ApiClient.AccessControl;
-using DorvoTia.Extensions;
 
 namespace AccessControl.Core.Services;
 
@@ -123,7 +122,7 @@ public class DeviceRegistrationService(
                 // configuration service as null.
                 await _userConfigurationService.UpdateUserConfigurationAsync(
                     user.Id,
-                    syncFrequencyMinutes: dto.SyncFrequency ?? null,
+                    remoteSyncRate: dto.SyncFrequency ?? null,
                     cancellationToken: cancellationToken);
                 
                 // A blank or whitespace name skips both the local rename and the server update.

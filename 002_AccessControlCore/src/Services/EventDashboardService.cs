@@ -32,7 +32,7 @@ public class EventDashboardService : IEventDashboardService
         }
     }
 
-    public async Task<Result<(int total, IList<Event> paged)>> GetPagedEventsAsync(int offset, int limit, string? searchTerm = null,
+    public async Task<Result<(int totalCount, IList<Event> data)>> GetPagedEventsAsync(int offset, int limit, string? searchTerm = null,
         CancellationToken cancellationToken = default)
     {
         try
@@ -65,7 +65,7 @@ public class EventDashboardService : IEventDashboardService
     /// <summary>
     /// Exceptions from this method are not converted into a failed Result; they reach the caller.
     /// </summary>
-    public async Task<Result<(int total, IList<TicketType> ticketTypes)>> GetTicketTypesByEventIdAsync(long eventId, string? searchTerm = null,
+    public async Task<Result<(int totalCount, IList<TicketType> items)>> GetTicketTypesByEventIdAsync(long eventId, string? searchTerm = null,
         int? offset = null, int? limit = null, CancellationToken cancellationToken = default)
     {
         IQueryable<TicketType> query = _dbContext

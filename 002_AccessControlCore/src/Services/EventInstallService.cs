@@ -1,7 +1,6 @@
 using AccessControl.Core.Providers.Interfaces;
 using AccessControl.Core.Services.Interfaces;
 using AccessControl.Data.Access.DatabaseContext;
-using AccessControl.Data.Access.Extensions;
 using AccessControl.Data.Model;
 using AutoMapper;
 using FluentResults;

@@ -19,7 +19,7 @@ using BarcodeScanState = DorvoTia.Scanning.Services.BarcodeScanState;
 using Device = AccessControl.Data.Model.Device;
 using Error = AccessControl.Resources.Services.Error;
 using IScanValidator = DorvoTia.Scanning.Services.IScanValidator;
-using ScanResult = AccessControl.Core.Models.ScanResult;
+using ScanResult = AccessControl.Core.Services.ScanResult;
 using ScanValidationResult = DorvoTia.Scanning.Services.ScanValidationResult;
 using User = AccessControl.Models.User;
 

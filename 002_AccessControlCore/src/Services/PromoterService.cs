@@ -1,5 +1,6 @@
 using AccessControl.Core.Services.Interfaces;
 using AccessControl.Resources.Services;
+using Error = AccessControl.Resources.Services.Error;
 using FluentResults;
 using Microsoft.Extensions.Logging;
 using DorvoTia.ApiClient.AccessControl;
@@ -18,7 +19,7 @@ public class PromoterService : IPromoterService
     }
 
     /// <summary>
-    /// The page values are passed to the client unchanged, with no range check here.
+    /// The page index is turned into the offset the API takes, with no range check here.
     /// </summary>
     public async Task<Result<PromoterSearchReponseDto>> SearchPromotersAsync(
         int partnerSiteId,
@@ -32,7 +33,7 @@ public class PromoterService : IPromoterService
             var result = await _accessControlApiClient.SearchPromotersAsync(
                 partnerSiteId,
                 searchTerm,
-                pageIndex,
+                pageIndex * pageSize,
                 pageSize,
                 cancellationToken);
 

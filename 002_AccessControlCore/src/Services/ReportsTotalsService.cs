@@ -68,7 +68,7 @@ namespace AccessControl.Core.Services
       }
       public Task<int> GetAttendance( long[]? eventIds, long? areaId = null, long? entranceId = null, CancellationToken cancellationToken = default )
          => _appDbContext.Barcodes
-                         .Where( b => b.IsEnabled && ( eventIds is null || eventIds.Contains( b.EventId ) ) )
+                         .Where( b => b.IsEnabled && ( eventIds == null || eventIds.Contains( b.EventId ) ) )
                          .Select( b => new
                          {
                             PassInCount = b.Scans.Where( s => s.ScanResultType == ScanResultType.Success.Name && s.ScanType == ScanType.PassIn.Name && ( areaId == null || s.AreaId == areaId ) && ( entranceId == null || s.EntranceId == entranceId ) ).Any() ? 1 : 0,
@@ -81,7 +81,7 @@ namespace AccessControl.Core.Services
       /// </summary>
       public Task<int> GetValidatedTickets( bool todayOnly, long[]? eventIds, long? areaId = null, long? entranceId = null, CancellationToken cancellationToken = default )
          => _appDbContext.Barcodes
-                         .Where( b => b.IsEnabled && ( eventIds is null || eventIds.Contains( b.EventId ) ) )
+                         .Where( b => b.IsEnabled && ( eventIds == null || eventIds.Contains( b.EventId ) ) )
                          .SumAsync( r => r.Scans.Where( s => s.ScanResultType == ScanResultType.Success.Name &&
                                                             s.ScanType == ScanType.PassIn.Name &&
                                                             ( todayOnly == false || s.RecordedDate.Date == DateTime.Today ) &&

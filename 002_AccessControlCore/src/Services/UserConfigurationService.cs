@@ -3,6 +3,7 @@ using AccessControl.Core.Services.Interfaces;
 using AccessControl.Data.Access.DatabaseContext;
 using AccessControl.Data.Model;
 using AccessControl.Resources.Services;
+using Error = AccessControl.Resources.Services.Error;
 using FluentResults;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;

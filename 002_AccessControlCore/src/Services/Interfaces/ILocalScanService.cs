@@ -47,7 +47,7 @@ namespace AccessControl.Core.Services.Interfaces
 		/// <param name="atTimeOf">Time of scan if 2-person check requested on the same device (can be null).</param>
 		/// <param name="cancellationToken">Cancellation token</param>
 		/// <returns>Tuple of max scans of the ticket at the time the 2-person second scan was submitted, pass-in scans, maximum number of scans for the tickets (based on barcode & event settings) and how to 'reset' count (this is used to disable the pass-in button if the count for this device is 0, based on the last scan reset).</returns>
-		Task<(int maxScansAtTime, int passInScans, int maxScans, IResetOption resetOption)> CalculateMaxScansAsync(string barcode, long eventId,
+		Task<(int BaseMaxScans, int CurrentAttendance, int MaximumScansAllowed, IResetOption ResetOptionApplied)> CalculateMaxScansAsync(string barcode, long eventId,
 			long? areaId, DateTime atTimeOf, CancellationToken cancellationToken = default);
 	}
 }
