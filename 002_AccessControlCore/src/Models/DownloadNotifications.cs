@@ -39,4 +39,9 @@ public class DownloadSnapshot
     public int ExternalBarcodesPageSize { get; set; }
     public int TotalScans { get; set; }
     public int ScansPageSize { get; set; }
+
+    /// <summary>
+    /// Cancels the job that owns this snapshot.
+    /// </summary>
+    public CancellationToken Token { get; set; }
 }

@@ -77,7 +77,7 @@ public class BarcodeService : IBarcodeService
             ScanCount = scanCounts.GetValueOrDefault((b.EventId, b.Code)),
         }).ToList();
 
-        return (pageIndex, totalCount, items);
+        return ((totalCount + pageSize - 1) / pageSize, totalCount, items);
     }
 
     public async Task<RelatedBarcodes<CustomerInformation>> GetBarcodesForOrderAsync(int orderId, CancellationToken cancellationToken = default)

@@ -26,7 +26,7 @@ public class DeviceConfigurationService : IDeviceConfigurationService
     /// Saves the configuration's device settings, then returns its shows (code, name, start and
     /// allowed ticket types) and whether it names an area configuration.
     /// </summary>
-    public async Task<Result<(IEnumerable<(long id, string name, DateTime? scanDate, ICollection<string> stats)> results, bool isUsingAreaConfiguration)>> SaveConfigurationAsync(Guid deviceConfigurationId, CancellationToken cancellationToken = default)
+    public async Task<Result<(IEnumerable<(long Id, string EventName, DateTime? Start, ICollection<string> TicketTypes)> results, bool isUsingAreaConfiguration)>> SaveConfigurationAsync(Guid deviceConfigurationId, CancellationToken cancellationToken = default)
     {
         try
         {

@@ -197,6 +197,58 @@ public class EventDownloadService : IEventDownloadService
         downloadSnapshot.DownloadedEvent.Scans = scans;
     }
 
+    /// <summary>
+    /// The ticket types a device configuration names are not part of the download; every ticket
+    /// type of the event is downloaded.
+    /// </summary>
+    public async Task<DownloadedEventDto> DownloadEventAsync(long eventId, ICollection<string> ticketTypes, Action<double> progressCallback, CancellationToken cancellationToken = default)
+    {
+        var id = (int)eventId;
+        var downloadSnapshot = new DownloadSnapshot { DownloadedEvent = new DownloadedEventDto(), Token = cancellationToken };
+
+        await DownloadTotalsAsync(id, downloadSnapshot, cancellationToken);
+        progressCallback(downloadSnapshot.StartPercentage);
+
+        await DownloadEventInfoAsync(id, downloadSnapshot, cancellationToken);
+        await DownloadTicketTypesAsync(id, downloadSnapshot, cancellationToken);
+        await DownloadBarcodeResetOptionsAsync(id, downloadSnapshot, cancellationToken);
+        progressCallback(downloadSnapshot.EventMetaDataIncrement);
+
+        await DownloadOrdersAsync(id, progressCallback, downloadSnapshot, cancellationToken);
+        await DownloadSeeBarcodesAsync(id, progressCallback, downloadSnapshot, cancellationToken);
+        await DownloadExternalBarcodesAsync(id, progressCallback, downloadSnapshot, cancellationToken);
+
+        return downloadSnapshot.DownloadedEvent;
+    }
+
+    /// <summary>
+    /// A retry downloads every page again. Failures are logged and returned, not thrown.
+    /// </summary>
+    public async Task<Result<DownloadedEventDto>> DownloadScansAsync(long eventId, long? areaConfigurationId, bool retry, Action<double> progressCallback, CancellationToken cancellationToken = default)
+    {
+        try
+        {
+            var id = (int)eventId;
+            var totalScans = await _accessControlApiClient.GetEventScanCountAsync(id, cancellationToken);
+            var downloadSnapshot = new DownloadSnapshot
+            {
+                DownloadedEvent = new DownloadedEventDto(),
+                Token = cancellationToken,
+                TotalScans = totalScans,
+                ScansPageSize = _progressProvider.DecidePageSize(totalScans),
+            };
+            downloadSnapshot.ScanIncrement = _progressProvider.DecideIncrements(0, 0, 0, totalScans, 1, 1, 1, downloadSnapshot.ScansPageSize).scanIncrement;
+
+            await DownloadScansAsync(id, (int?)areaConfigurationId, progressCallback, downloadSnapshot, cancellationToken);
+            return Result.Ok(downloadSnapshot.DownloadedEvent);
+        }
+        catch (Exception ex) when (ex is not OperationCanceledException)
+        {
+            _logger.LogError(ex, "Failed to download scans for {EventId} (retry: {Retry})", eventId, retry);
+            return Result.Fail(ex.Message);
+        }
+    }
+
     #region PrivateMethods
 
     private async Task<(int orders, int ordersPageSize, int seeBarcodeCount,

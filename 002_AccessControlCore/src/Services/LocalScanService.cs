@@ -172,6 +172,8 @@ namespace AccessControl.Core.Services
             long? areaId = null,
             long? entranceId = null,
             DateTime? afterDate = null,
+            bool distinctedBarcodes = false,
+            bool distinctedEventInBarcode = false,
             CancellationToken cancellationToken = default)
         {
             IQueryable<Data.Model.Scan> query = _appDbContext.Scans
@@ -206,6 +208,13 @@ namespace AccessControl.Core.Services
             if (afterDate.HasValue)
             {
                 query = query.Where(w => w.RecordedDate >= afterDate.Value);
+            }
+
+            // Distinct barcodes keep only each barcode's latest scan (per event when asked).
+            if (distinctedBarcodes)
+            {
+                var filtered = query;
+                query = filtered.Where(w => !filtered.Any(o => o.BarcodeMatched == w.BarcodeMatched && (!distinctedEventInBarcode || o.EventId == w.EventId) && o.Id > w.Id));
             }
 
             // The count is taken before paging, so it is the total across all pages.

@@ -32,6 +32,12 @@ public abstract partial class PageViewModel<TInitArgs> : ObservableObject, IHand
         _logger = logger ?? throw new ArgumentNullException(nameof(logger));
     }
 
+    protected IPopupManager PopupManager => _popupManager;
+
+    protected Task AlertAsync(string title, string text) => _popupManager.AlertAsync(title, text);
+
+    protected Core.Providers.DisposeObject Loading() => _popupManager.Loading();
+
     /// <summary>
     /// The loading popup covers HandleActivate. If it throws, the error is only logged and IsActive
     /// keeps its previous value.

@@ -75,7 +75,7 @@ public sealed partial class AuthContext : ObservableObject, IAuthContext, IUserP
                 var loginResultUser = _loginResult.User;
                 _loggedInUser = _userFactory.CreateFromSecurityInfo
                 (
-                    securityClaims: loginResultUser.Claims
+                    claims: loginResultUser.Claims
                     , accessToken: _loginResult.AccessToken
                     , identityToken: _loginResult.IdentityToken
                     , accessTokenExpiration: DateTime.UtcNow.AddSeconds(_loginResult.TokenResponse.ExpiresIn)

@@ -6,5 +6,5 @@ public interface IIncrementalSource<TItem>
     /// Returns the total row count along with one page, so the caller can tell when no pages
     /// remain.
     /// </summary>
-    Task<(int totalRows, IEnumerable<TItem> pagedItems)> GetPagedItemsAsync(int pageIndex, int pageSize, CancellationToken cancellationToken);
+    Task<(int totalCount, IEnumerable<TItem> data)> GetPagedItemsAsync(int pageIndex, int pageSize, CancellationToken cancellationToken);
 }

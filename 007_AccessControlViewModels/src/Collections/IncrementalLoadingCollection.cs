@@ -104,6 +104,15 @@ public class IncrementalLoadingCollection<TSource, TItem> : ObservableCollection
         }
     }
 
+    /// <summary>
+    /// The collection's own property changes (IsLoading, Total, ...), open to its owners.
+    /// </summary>
+    public new event PropertyChangedEventHandler PropertyChanged
+    {
+        add => base.PropertyChanged += value;
+        remove => base.PropertyChanged -= value;
+    }
+
     public IncrementalLoadingCollection(TSource source,
                                         int itemsPerPage = 20,
                                         Action<Exception> onError = null,

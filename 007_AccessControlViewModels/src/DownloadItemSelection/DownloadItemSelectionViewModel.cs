@@ -269,7 +269,7 @@ public partial class DownloadItemSelectionViewModel
                     // those present when the clear began.
                     List<object> selectedItems = [.. this._events];
                     // Pending scans for the selected events are synced before anything is deleted.
-                    await this.PrepareEventDeletion(selectedItems.OfType<EventSelectionItemViewModel>().Select(w => w.ShowCode));
+                    await this.PrepareEventDeletion(selectedItems.OfType<EventSelectionItemViewModel>().Select(w => (long)w.ShowCode));
                     // Both the area configuration and the events are removed, because a selection
                     // is either one or the other.
                     await this._eventRemovalService.ClearAreaConfigurationAsync();

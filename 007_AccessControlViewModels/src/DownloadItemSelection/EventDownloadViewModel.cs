@@ -166,7 +166,7 @@ public partial class EventDownloadViewModel : PageViewModel<DownloadViewModelIni
     {
         _dbContextProvider?.Dispose();
 
-        await _mediator.Publish(new GoBackRequested(resetStack: true));
+        await _mediator.Publish(new GoBackRequested(clearParameters: true));
     });
 
     private IDownloadJob CreateEventDownloadJob(EventHeader e)

@@ -1,7 +1,6 @@
 using AccessControl.Core.Configuration;
 using AccessControl.ViewModels.Abstractions;
 using AccessControl.ViewModels.Collections;
-using AccessControl.ViewModels.Collections.Initializers;
 using AccessControl.ViewModels.Collections.Sources;
 using AccessControl.ViewModels.Infrastructure;
 using AccessControl.ViewModels.Notifications.EventManagement;
@@ -50,7 +49,7 @@ public partial class EventDashboardViewModel : PageViewModel<Empty>
             onError: ex => PopupManager.AlertAsync(
                 title: Resources.Shared.Error_Title,
                 text: Resources.Shared.ApplicationException),
-            remainingItemsThreshold: _options.Value.PagingOptions.RemainingItemsThreshold
+            loadMoreItemsTreshold: _options.Value.PagingOptions.RemainingItemsThreshold
         );
     }
 

@@ -98,7 +98,7 @@ public partial class TicketTypeSelectorViewModel : PageViewModel<TicketTypeSelec
             onError: ex => PopupManager.AlertAsync(
                 title: Resources.Shared.Error_Title,
                 text: Resources.Shared.ApplicationException),
-            remainingItemsThreshold: _options.Value.PagingOptions.RemainingItemsThreshold
+            loadMoreItemsTreshold: _options.Value.PagingOptions.RemainingItemsThreshold
         );
     }
 

@@ -19,20 +19,20 @@ public static class ResetOptionExtensions
         // Any other increment type leaves the text empty, so the result can start with a space.
         switch (resetOption.IncrementType)
         {
-            case IncrementType.Increment:
+            case IncrementType.INCREMENT_BY:
                 text = $"+{resetOption.IncrementAmount}";
                 break;
-            case IncrementType.Decrement:
+            case IncrementType.DECREMENT_BY:
                 text = $"-{resetOption.IncrementAmount}";
                 break;
-            case IncrementType.SetTo:
+            case IncrementType.SET_TO:
                 text = $"{ScanningHub.BarcodeSettings_ResetOption_SetTo} {resetOption.IncrementAmount}";
                 break;
         }
 
-        // Specific resets name a point in time. Every other reset type is described by its
+        // Once-only resets name a point in time. Every other reset type is described by its
         // frequency, e.g. Increment 2 with Daily gives "+2" followed by the localized daily text.
-        if (resetOption.ResetType == ResetType.Specific)
+        if (resetOption.ResetType == ResetType.ONCE)
         {
             text = $"{text} {ScanningHub.BarcodeSettings_ResetOption_At} {resetOption.From}";
         }
@@ -40,13 +40,13 @@ public static class ResetOptionExtensions
         {
             switch (resetOption.FrequencyType)
             {
-                case FrequencyType.Daily:
+                case FrequencyType.DAILY:
                     text += " " + ScanningHub.BarcodeSettings_ResetOption_Daily;
                     break;
-                case FrequencyType.Weekly:
+                case FrequencyType.WEEKLY:
                     text += " " + ScanningHub.BarcodeSettings_ResetOption_Weekly;
                     break;
-                case FrequencyType.EveryMins:
+                case FrequencyType.CUSTOM:
                     text = $"{text} {ScanningHub.BarcodeSettings_ResetOption_Every} {resetOption.FrequencyMins} {ScanningHub.BarcodeSettings_ResetOption_Minutes}";
                     break;
             }

@@ -51,7 +51,7 @@ public class EventSyncMappingProfile : Profile
             .ForMember(m => m.EventId, cfg => cfg
                 .MapFrom(dto => dto.ShowCode))
             .ForMember(m => m.SeeBarcodeType, cfg => cfg
-                .MapFrom(dto => dto.ExternalInformaton is not null ? BarcodeType.Imported : dto.IsHold == true ? BarcodeType.OnHold : BarcodeType.Default))
+                .MapFrom(dto => dto.ExternalInformaton != null ? BarcodeType.Imported : dto.IsHold == true ? BarcodeType.OnHold : BarcodeType.Default))
             // Ignore equivalent order properties.
             // These are updated later on in the transaction.
             .ForMember(m => m.OrderId, cfg => cfg
@@ -138,7 +138,7 @@ public class EventSyncMappingProfile : Profile
                 .Ignore());
         
         // ScanDto -> Scan
-        CreateMap<ScanDto, Scan>()
+        CreateMap<ScanDto, Data.Model.Scan>()
             .ForMember(m => m.Id, opt => opt
                 .Ignore())
             .ForMember(m => m.RecordedDate, opt => opt

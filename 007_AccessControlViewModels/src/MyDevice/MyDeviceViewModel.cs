@@ -217,11 +217,11 @@ public partial class MyDeviceViewModel : PageViewModel<Empty>
         // DeviceId shown on the page.
         var deviceId = userConfiguration.AssignedDeviceId;
 
-        var saveResult = await _deviceService.SaveDeviceAsync(device, updateName: true);
+        var saveResult = await _deviceService.SaveDeviceAsync(device, overrideIfAlreadyExists: true);
 
         // The server update is still attempted when the local save fails. In that case the name
         // and number passed are null.
-        var updateResult = await _deviceService.UpdateDeviceInfoOnServer(deviceId, name: saveResult.ValueOrDefault?.Name, dorvoTiaDeviceNo: saveResult.ValueOrDefault?.DorvoTiaDeviceNo);
+        var updateResult = await _deviceService.UpdateDeviceInfoOnServer(deviceId, deviceName: saveResult.ValueOrDefault?.Name, dorvoTiaDeviceNo: saveResult.ValueOrDefault?.DorvoTiaDeviceNo);
 
         if (saveResult.IsSuccess == false || updateResult.IsSuccess == false)
         {

@@ -11,7 +11,6 @@ using AccessControl.ViewModels.Scan;
 using AccessControl.ViewModels.Sync;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Extensions.Logging;
-using AccessControl.Core.Services.Sync;
 using MediatR;
 
 namespace AccessControl.ViewModels.Reports;

@@ -148,16 +148,17 @@ public abstract class BarcodeScanRequestHandlerBase
         if (!result.IsSuccess)
         {
             return new ScanPerformed(
-                BarcodeCode: barcode,
-                EventName: show?.Name ?? ScanContext.Label_NoEventDisplay,
-                AreaName: areaName,
-                EntranceName: entranceName,
-                ScanResult: ScansResult.UnknownError,
-                ScanResultDescription: null,
-                ScanStatusDescription: null,
-                CustomerInfo: customerInfoText,
-                TicketInfo: ticketInfoText,
-                SeatInfo: seatInfoText
+                barcode: barcode,
+                eventName: show?.Name ?? ScanContext.Label_NoEventDisplay,
+                areaName: areaName,
+                entranceName: entranceName,
+                scansResult: ScansResult.UnknownError,
+                scansResultDisplay: null,
+                statusDisplay: null,
+                customerName: customerInfoText,
+                ticketInfo: ticketInfoText,
+                seatInfo: seatInfoText,
+                message: null
             );
         }
 

@@ -44,7 +44,7 @@ public class BarcodeScanRequestedHandler : BarcodeScanRequestHandlerBase, IReque
             var message = Scan_Failure_Title;
             var reasonCode = invalidResult.ResultType.TryGetDisplayString();
 
-            await _mediator.Publish(new ScanPerformed(barcode, eventDisplay, areaName, entrance, scanResult, message, ReasonCode: reasonCode), cancellationToken);
+            await _mediator.Publish(new ScanPerformed(barcode, eventDisplay, areaName, entrance, scanResult, message, statusDisplay: reasonCode, ticketInfo: null, seatInfo: null, customerName: null, message: null), cancellationToken);
 
             return invalidResult;
         }
@@ -67,7 +67,7 @@ public class BarcodeScanRequestedHandler : BarcodeScanRequestHandlerBase, IReque
         var b = barcodes.FirstOrDefault();
 
         // Passive scans are only announced and return null, without ScanBarcodeAsync. Details
-        // appear only for a single match. Several matches still report Accepted, but with no event
+        // appear only for a single match. Several matches still report Success, but with no event
         // name.
         if (request.ScanMode == ScanMode.Passive)
         {
@@ -82,7 +82,7 @@ public class BarcodeScanRequestedHandler : BarcodeScanRequestHandlerBase, IReque
                 seatInfo = b.GetSeatInfoText();
                 eventName = b.Event.Name;
             }
-            await _mediator.Publish(new ScanPerformed(effectiveBarcode, eventName ?? Label_NoEventDisplay, request.AreaName, request.EntranceName, b is null ? ScansResult.Failed : ScansResult.Accepted, b is null ? Scan_InvalidBarcode : Scan_ValidBarcode, TicketInfo: ticketInfo, SeatInfo: seatInfo, Customer: customerInfo, ExitOnly: true), cancellationToken);
+            await _mediator.Publish(new ScanPerformed(effectiveBarcode, eventName ?? Label_NoEventDisplay, request.AreaName, request.EntranceName, b is null ? ScansResult.Failed : ScansResult.Success, b is null ? Scan_InvalidBarcode : Scan_ValidBarcode, statusDisplay: null, ticketInfo: ticketInfo, seatInfo: seatInfo, customerName: customerInfo, message: null, isPassive: true), cancellationToken);
 
             return null;
         }

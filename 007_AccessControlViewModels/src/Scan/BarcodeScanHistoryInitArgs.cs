@@ -1,10 +1,7 @@
 using AccessControl.Core.Services.Interfaces;
-using AccessControl.Data.Access.Interfaces;
 using AccessControl.ViewModels.Abstractions;
 using AccessControl.ViewModels.Collections;
 using AccessControl.ViewModels.Collections.Sources;
-using AccessControl.ViewModels.Definitions;
-using AccessControl.ViewModels.Definitions.Enums;
 using AccessControl.ViewModels.Extensions;
 using AccessControl.ViewModels.Infrastructure;
 using AccessControl.ViewModels.Notifications.Scanning;

@@ -3,8 +3,6 @@ using AccessControl.Data.Model;
 using AccessControl.ViewModels.Abstractions;
 using AccessControl.ViewModels.Collections;
 using AccessControl.ViewModels.Collections.Sources;
-using AccessControl.ViewModels.Definitions;
-using AccessControl.ViewModels.Definitions.Enums;
 using AccessControl.ViewModels.Extensions;
 using AccessControl.ViewModels.Infrastructure;
 using AccessControl.ViewModels.Notifications.Scanning;
@@ -66,7 +64,7 @@ public partial class EventSelectorViewModel : PageViewModel<EventSelectorViewMod
         Events = new IncrementalLoadingCollection<EventSelectorIncrementalSource, Event>(
             eventIncrementalSource,
             options.Value.PagingOptions.PageSize,
-            _ =>
+            ex =>
             {
                 _ = AlertAsync(Resources.Shared.Error_Title, Resources.Shared.ApplicationException);
             },
@@ -205,7 +203,7 @@ public partial class EventSelectorViewModel : PageViewModel<EventSelectorViewMod
         return _eventIncrementalSource.GetPagedItemsAsync(0, int.MaxValue, System.Threading.CancellationToken.None)
             .ConfigureAwait(false)
             .GetAwaiter()
-            .GetResult().items!.ToList();
+            .GetResult().data!.ToList();
     }
 
     partial void OnSearchTermChanged(string value)

@@ -77,7 +77,7 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
                 eventIds: eventScanConfiguration?.Events?.Select(e => e.Id).ToArray(),
                 areaId: areaScanConfiguration?.AreaId,
                 entranceId: areaScanConfiguration?.EntranceId,
-                scanDate: DateTime.Now.ConvertToGMT().AddHours(-1),
+                afterDate: DateTime.Now.ConvertToGMT().AddHours(-1),
                 cancellationToken: token))
             .Map(sourceItem =>
             {

@@ -307,7 +307,7 @@ public sealed partial class ScanningHubViewModel : PageViewModel<Empty>
                || ScanSettings.ScanConfiguration.ScanMode == ScanMode.PassOut)
             {
 
-                await HandleErrorResultAsync(Result.Fail(OrderDetails.Scan_Error));
+                await HandleErrorResultAsync(Result.Fail(Resources.Scanning.OrderDetails.Scan_Error));
             }
         }
     }

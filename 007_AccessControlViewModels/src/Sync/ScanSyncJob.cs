@@ -16,7 +16,7 @@ namespace AccessControl.ViewModels.Sync
     /// One sync run uploads unsent scans, stores the download in a fixed order and records the new
     /// sync point.
     /// </summary>
-    public class ScanSyncJob : ISyncJob<(int savedScansCount, int sentScansCount, int downloadedEventsCount, long lastSyncId)?>
+    public class ScanSyncJob : ISyncJob<(int ScansAdded, int ScansSent, int BarcodesAdded, long NewSyncId)?>
     {
         private readonly AppDbContext _appDbContext;
         private readonly IAccessControlApiClient _accessControlApiClient;
@@ -44,7 +44,7 @@ namespace AccessControl.ViewModels.Sync
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
-        public async Task<(int savedScansCount, int sentScansCount, int downloadedEventsCount, long lastSyncId)?> SyncAsync(CancellationToken cancellationToken = default)
+        public async Task<(int ScansAdded, int ScansSent, int BarcodesAdded, long NewSyncId)?> SyncAsync(CancellationToken cancellationToken = default)
         {
             // May be null; it is sent as-is in the request.
             var lastSyncId = await _scanSyncService.GetLastServerSyncIdAsync(cancellationToken);
@@ -195,7 +195,7 @@ namespace AccessControl.ViewModels.Sync
             // sync point stays and the same range is requested on the next run.
             await _scanSyncService.SaveLastSyncInfoAsync(newSyncId, downloadedEventsCount, sentScansCount, savedScansCount, cancellationToken);
 
-            return (savedScansCount, downloadedEventsCount, sentScansCount, newSyncId);
+            return (savedScansCount, sentScansCount, downloadedEventsCount, newSyncId);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace AccessControl.ViewModels.Sync
                 return savedItemsCount;
 
             // Local event ids equal the server's event Code; events without a Code are ignored.
-            var idsToUpdate = response.Events.Where(t => t.Code != null).Select(t => t.Code!.Value).ToArray();
+            var idsToUpdate = response.Events.Where(t => t.Code != null).Select(t => (long)t.Code!.Value).ToArray();
 
             if (idsToUpdate.Any())
             {
@@ -290,7 +290,7 @@ namespace AccessControl.ViewModels.Sync
                     .Where(t => idsToUpdate.Contains(t.Id))
                     .ToDictionaryAsync(t => t.Id, cancellationToken);
 
-                savedItemsCount = await SyncEntities(response.Events, dto => dto.Code!.Value, existingItems, null, true, cancellationToken);
+                savedItemsCount = await SyncEntities(response.Events, dto => (long)dto.Code!.Value, existingItems, null, true, cancellationToken);
             }
 
             return savedItemsCount;
@@ -733,7 +733,7 @@ namespace AccessControl.ViewModels.Sync
                 // one query runs per scan.
                 var existingScan = await _appDbContext.Scans.FirstOrDefaultAsync(w => w.BarcodeMatched == scanDto.Barcode && w.EventId == scanDto.ShowCode && w.RecordedDate == scanDto.RecordedDate, cancellationToken);
                 var isNew = existingScan == null;
-                var scan = existingScan == null ? _mapper.Map<Scan>(scanDto) : _mapper.Map(scanDto, existingScan);
+                var scan = existingScan == null ? _mapper.Map<Data.Model.Scan>(scanDto) : _mapper.Map(scanDto, existingScan);
                 // Marked synced so scans received from the server are never uploaded again.
                 scan.Synced = true;
 
@@ -801,7 +801,7 @@ namespace AccessControl.ViewModels.Sync
             return savedItemsCount;
         }
 
-        private async Task<(SyncScansRequestDto request, List<Scan> localScans, SyncScansResponseDto response)> SyncScansAsync(long? syncId, CancellationToken cancellationToken = default)
+        private async Task<(SyncScansRequestDto request, List<Data.Model.Scan> localScans, SyncScansResponseDto response)> SyncScansAsync(long? syncId, CancellationToken cancellationToken = default)
         {
             // Only the first stored area configuration is used. When there is none, the device
             // syncs by the show codes of its stored events.

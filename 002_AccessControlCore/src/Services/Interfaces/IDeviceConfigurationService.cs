@@ -8,5 +8,5 @@ public interface IDeviceConfigurationService
     /// Returns each event with its last scan date and stats, plus whether area configuration is in
     /// use.
     /// </summary>
-    Task<Result<(IEnumerable<(long id, string name, DateTime? scanDate, ICollection<string> stats)> results, bool isUsingAreaConfiguration)>> SaveConfigurationAsync(Guid deviceConfigurationId, CancellationToken cancellationToken = default);
+    Task<Result<(IEnumerable<(long Id, string EventName, DateTime? Start, ICollection<string> TicketTypes)> results, bool isUsingAreaConfiguration)>> SaveConfigurationAsync(Guid deviceConfigurationId, CancellationToken cancellationToken = default);
 }

@@ -25,6 +25,14 @@ namespace AccessControl.Core.Services.Interfaces
         /// areaConfigurationId narrows scans to one configuration when given.
         /// </summary>
         Task DownloadScansAsync(int id, int? areaConfigurationId, Action<double> progressCallback, DownloadSnapshot downloadSnapshot, CancellationToken cancellationToken = default);
+        /// <summary>
+        /// Runs the steps above for one event, scans aside, reporting progress as it goes.
+        /// </summary>
+        Task<DownloadedEventDto> DownloadEventAsync(long eventId, ICollection<string> ticketTypes, Action<double> progressCallback, CancellationToken cancellationToken = default);
+        /// <summary>
+        /// Downloads one event's scans, counting them first.
+        /// </summary>
+        Task<Result<DownloadedEventDto>> DownloadScansAsync(long eventId, long? areaConfigurationId, bool retry, Action<double> progressCallback, CancellationToken cancellationToken = default);
         Task<AreaConfigurationDto> GetAreaConfigurationAsync(long id, CancellationToken cancellationToken = default);
         Task<Result<ICollection<AreaDto>>> GetAreasAsync(long id, CancellationToken cancellationToken = default);
     }

@@ -37,7 +37,8 @@ namespace AccessControl.Core.Services.Interfaces
 		/// <returns>Tuple of total count & results based on paging requested.</returns>
 		Task<(int count, IEnumerable<Scan> scans)> GetLastScansAsync(int pageIndex = 0, int pageSize = 10,
 			string? barcode = null, bool justMyDevice = false, bool includeUnknown = false, IReadOnlyCollection<long>? eventIds = null,
-			long? areaId = null, long? entranceId = null, DateTime? afterDate = null, CancellationToken cancellationToken = default);
+			long? areaId = null, long? entranceId = null, DateTime? afterDate = null, bool distinctedBarcodes = false, bool distinctedEventInBarcode = false,
+			CancellationToken cancellationToken = default);
 		/// <summary>
 		/// Gets all scans from the database.
 		/// </summary>

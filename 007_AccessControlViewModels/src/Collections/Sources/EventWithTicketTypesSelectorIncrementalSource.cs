@@ -1,7 +1,6 @@
 using AccessControl.Core.Services.Interfaces;
 using AccessControl.ViewModels.EventManagement;
 using Microsoft.Extensions.Logging;
-using DorvoTia.Extensions;
 using AccessControlResources = AccessControl.Resources;
 
 namespace AccessControl.ViewModels.Collections.Sources;

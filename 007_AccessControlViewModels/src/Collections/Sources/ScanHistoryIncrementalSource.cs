@@ -32,7 +32,7 @@ public class ScanHistoryIncrementalSource : IIncrementalSource<BarcodeScanHistor
 		// Downloaded events are loaded first because they are the only source of each scan's venue
 		// time zone.
 		var downloadedEvents = await _eventManagementService.GetEventsAsync(cancellationToken);
-		var scansResult = await _localScanService.GetLastScansAsync(pageIndex, pageSize, Barcode, false, false, null, null, null, null, cancellationToken);
+		var scansResult = await _localScanService.GetLastScansAsync(pageIndex, pageSize, Barcode, false, false, null, null, null, null, cancellationToken: cancellationToken);
 
 		// The projection is deferred, so a scan with no EventId throws when the caller enumerates.
 		var data = scansResult.Item2.Select(x => new BarcodeScanHistoryItemViewModel

@@ -10,9 +10,7 @@ using AccessControl.Core.Services.Interfaces;
 using AccessControl.Data.Model;
 using AccessControl.Resources.Download;
 using AccessControl.Resources.DownloadItemSelection;
-using AccessControl.Resources.Notifications;
 using AccessControl.Resources.Update;
-using AccessControl.ViewModels.DownloadItemSelection.SelectableItems;
 using AccessControl.ViewModels.Notifications;
 
 using FluentResults;

@@ -1,5 +1,4 @@
 using AccessControl.Resources.Download;
-using AccessControl.ViewModels.DownloadItemSelection.Commands;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MediatR;
