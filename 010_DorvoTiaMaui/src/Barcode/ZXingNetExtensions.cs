@@ -11,7 +11,7 @@ internal static class ZXingNetExtensions
         {
             Raw = result.RawBytes,
             Value = result.Text,
-            Format = result.BarcodeFormat,
+            Format = (BarcodeFormat)result.BarcodeFormat,
             Metadata = new Dictionary<MetadataType, object>(result?.ResultMetadata?.Select(md => new KeyValuePair<MetadataType, object>((MetadataType)md.Key, md.Value)) ?? new Dictionary<MetadataType, object>()),
             PointsOfInterest = result?.ResultPoints?.Select(p => new PointF(p.X, p.Y))?.ToArray()
         };

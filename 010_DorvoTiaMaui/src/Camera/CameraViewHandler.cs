@@ -89,7 +89,7 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
     }
 
     protected override PreviewView CreatePlatformView() =>
-        new PreviewView(Context.ApplicationContext);
+        new PreviewView(this.Context.ApplicationContext);
 
     /// <summary>
     /// If permission is denied, the provider is never set, so every later update does nothing.
@@ -99,7 +99,7 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
         base.ConnectHandler(platformView);
         if (await Permissions.RequestAsync<Permissions.Camera>() == PermissionStatus.Granted)
         {
-            var cameraProviderCallback = ProcessCameraProvider.GetInstance(Context.ApplicationContext);
+            var cameraProviderCallback = ProcessCameraProvider.GetInstance(this.Context.ApplicationContext);
             // The listener runs on the main executor, so binding happens on the main thread.
             cameraProviderCallback.AddListener(new Java.Lang.Runnable(() =>
             {
@@ -108,7 +108,7 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
                 _cameraExecutor = Executors.NewSingleThreadExecutor();
                 if (VirtualView.IsOn)
                     BindPreview(platformView.SurfaceProvider);
-            }), ContextCompat.GetMainExecutor(Context.ApplicationContext));
+            }), ContextCompat.GetMainExecutor(this.Context.ApplicationContext));
         }
     }
 
@@ -148,7 +148,7 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
     void BindPreview(Preview.ISurfaceProvider? surfaceProvider)
     {
         // If Context is not a lifecycle owner, nothing is bound and IsAttached stays false.
-        if (Context is ILifecycleOwner lifecycleOwner && _processCameraProvider is not null)
+        if (this.Context is ILifecycleOwner lifecycleOwner && _processCameraProvider is not null)
         {
             _preview = new Preview.Builder()
                 .Build();
