@@ -17,6 +17,7 @@ using System.Reactive;
 using Application = Microsoft.Maui.Controls.Application;
 using IConnectivity = AccessControl.ViewModels.Infrastructure.IConnectivity;
 using ConnectivityChangedEventArgs = AccessControl.ViewModels.Infrastructure.ConnectivityChangedEventArgs;
+using Launcher = Microsoft.Maui.ApplicationModel.Launcher;
 
 namespace AccessControl.Maui;
 

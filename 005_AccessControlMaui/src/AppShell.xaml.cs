@@ -146,12 +146,12 @@ public partial class AppShell : Shell
         var syncCompleted = await this._eventManagementService.AreAllScansSynced();
 
         // Answering No leaves the user signed in and publishes nothing.
-        if (!await DisplayAlert(Resources.Shared.SignOut_Title, syncCompleted ? Resources.Shared.SignOut : Resources.Shared.SignOutUnsyncedScans, Resources.Shared.Yes, Resources.Shared.No))
+        if (!await DisplayAlert(AccessControl.Resources.Shared.SignOut_Title, syncCompleted ? AccessControl.Resources.Shared.SignOut : AccessControl.Resources.Shared.SignOutUnsyncedScans, AccessControl.Resources.Shared.Yes, AccessControl.Resources.Shared.No))
         {
             return;
         }
 
-        await this._mediator.Publish(new UserLogoutRequested());
+        await this._mediator.Publish(new UserLogoutRequested(LogoutReason.UserInitiated));
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using AccessControl.Maui.Platforms.Android.NFC;
 using Android.Content.PM;
-using Android.Webkit;
 using AccessControl.Resources;
 using DorvoTia.Maui.Camera.Controls;
 using Microsoft.Maui.Media;

@@ -85,7 +85,9 @@ public static class MauiProgram
             .ConfigureMauiHandlers(h =>
             {
                 h.AddHandler<CameraView, CameraViewHandler>();
+#if ANDROID
                 h.AddHandler<Microsoft.Maui.Controls.CollectionView, CustomCollectionViewHandler>();
+#endif
                 h.AddHandler<Microsoft.Maui.Controls.Entry, CustomEntryHandler>();
                 h.AddHandler<Microsoft.Maui.Controls.SearchBar, CustomSearchBarHandler>();
             });

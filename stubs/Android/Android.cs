@@ -566,3 +566,33 @@ namespace Android.Net.Wifi
         public WifiInfo ConnectionInfo { get; } = new();
     }
 }
+
+namespace Android.Media
+{
+    public enum Stream
+    {
+        Notification = 5,
+    }
+
+    public enum Tone
+    {
+        PropAck = 25,
+        SupError = 17,
+    }
+
+    /// <summary>The device's tone generator; the tones it played are kept, newest last.</summary>
+    public sealed class ToneGenerator(Stream streamType, int volume) : Java.Lang.Object
+    {
+        public static List<Tone> Played { get; } = new();
+
+        public bool StartTone(Tone toneType, int durationMs)
+        {
+            lock (Played)
+            {
+                Played.Add(toneType);
+            }
+
+            return true;
+        }
+    }
+}

@@ -3,7 +3,6 @@ using AccessControl.Data.Access.DatabaseContext;
 using AccessControl.Core.Providers.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using AccessControl.Models;
-using AccessControl.Data.Access.Extensions;
 
 namespace AccessControl.Maui.Infrastructure
 {

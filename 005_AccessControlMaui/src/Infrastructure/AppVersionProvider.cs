@@ -1,4 +1,3 @@
-using AccessControl.Core.Infrastructure;
 using System.Reflection;
 
 namespace AccessControl.Maui.Infrastructure

@@ -57,6 +57,19 @@ namespace AccessControl.Maui.Infrastructure
             return null;
         }
 
+        /// <summary>
+        /// The device's own address when the network gives it a public one; null behind a
+        /// private (site-local) network.
+        /// </summary>
+        private string? GetPublicIpAddress()
+        {
+            var connectivityManager = (Android.Net.ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
+
+            return connectivityManager.GetLinkProperties(connectivityManager.ActiveNetwork).LinkAddresses
+                .Select(l => l.Address)
+                .FirstOrDefault(a => a is Java.Net.Inet4Address && !a.IsLoopbackAddress && !a.IsSiteLocalAddress)?.HostAddress;
+        }
+
         private int? GetWifiRssi()
         {
             var wifiManager = (Android.Net.Wifi.WifiManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.WifiService);

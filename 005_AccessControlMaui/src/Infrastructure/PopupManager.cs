@@ -2,7 +2,6 @@ using AccessControl.Core.Providers;
 using AccessControl.Maui.UI.Popups;
 using AccessControl.ViewModels.Infrastructure;
 using AccessControl.Resources;
-using CommunityToolkit.Maui.Alerts;
 using Mopups.Pages;
 using Mopups.Services;
 using System.Threading;

@@ -1,5 +1,5 @@
-using AccessControl.Core.Services.Scheduler;
 using AccessControl.ViewModels.Infrastructure;
+using ITimer = AccessControl.ViewModels.Infrastructure.ITimer;
 using Microsoft.Maui.Dispatching;
 using System;
 using System.Reactive.Linq;

@@ -1,6 +1,8 @@
 using AccessControl.ViewModels.Infrastructure;
 using System;
 using System.Timers;
+using ITimer = AccessControl.ViewModels.Infrastructure.ITimer;
+using Timer = System.Timers.Timer;
 
 namespace AccessControl.Maui.Infrastructure
 {

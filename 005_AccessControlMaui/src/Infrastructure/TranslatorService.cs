@@ -6,6 +6,9 @@ using AccessControl.Resources.Report;
 using AccessControl.Resources.Scanning;
 using AccessControl.Resources.Update;
 using Microsoft.Extensions.Localization;
+using BatteryPowerSource = AccessControl.Resources.MyDevice.BatteryPowerSource;
+using BatteryState = AccessControl.Resources.MyDevice.BatteryState;
+using EnergySaverStatus = AccessControl.Resources.MyDevice.EnergySaverStatus;
 using System;
 
 namespace AccessControl.Maui.Infrastructure;

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System;
 using System.Threading;
 using Microsoft.Maui.Authentication;
+using IBrowser = IdentityModel.OidcClient.Browser.IBrowser;
 
 namespace AccessControl.Maui.Infrastructure;
 public class WebBrowserAuthenticator : IBrowser

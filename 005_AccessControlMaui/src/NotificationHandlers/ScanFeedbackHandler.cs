@@ -24,12 +24,12 @@ namespace AccessControl.Maui.NotificationHandlers
         {
             await _dispatcher.DispatchAsync(async () =>
             {
-                // Duplicate scans count as success for the feedback screen, so only other results
-                // show as failures.
+                // Partial successes (some tickets already scanned) count as success for the
+                // feedback screen, so only other results show as failures.
                 var isSuccess = new[]
                 {
                     ScansResult.Success,
-                    ScansResult.Duplicate
+                    ScansResult.PartialSuccess
                 }.Contains(notification.ScansResult);
 
                 var isAnimated = true;

@@ -51,6 +51,69 @@ namespace AccessControl.Resources.DownloadItemSelection {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Add an area configuration.
+        /// </summary>
+        public static string Button_AddAreaConfiguration {
+            get {
+                return ResourceManager.GetString("Button_AddAreaConfiguration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add events.
+        /// </summary>
+        public static string Button_AddEvents {
+            get {
+                return ResourceManager.GetString("Button_AddEvents", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear all.
+        /// </summary>
+        public static string Button_ClearAll {
+            get {
+                return ResourceManager.GetString("Button_ClearAll", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Download.
+        /// </summary>
+        public static string Button_Download {
+            get {
+                return ResourceManager.GetString("Button_Download", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Scan a configuration code.
+        /// </summary>
+        public static string Button_ScanConfiguration {
+            get {
+                return ResourceManager.GetString("Button_ScanConfiguration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Change the selection.
+        /// </summary>
+        public static string Label_ChangeItems {
+            get {
+                return ResourceManager.GetString("Label_ChangeItems", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add events, or scan a configuration code.
+        /// </summary>
+        public static string Label_ScanConfiguration {
+            get {
+                return ResourceManager.GetString("Label_ScanConfiguration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Download.
         /// </summary>
         public static string Page_Title {

@@ -51,6 +51,42 @@ namespace AccessControl.Resources.DownloadItemSelection {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Add.
+        /// </summary>
+        public static string Button_AddSelected {
+            get {
+                return ResourceManager.GetString("Button_AddSelected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select all.
+        /// </summary>
+        public static string Button_SelectAll {
+            get {
+                return ResourceManager.GetString("Button_SelectAll", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select none.
+        /// </summary>
+        public static string Button_SelectNone {
+            get {
+                return ResourceManager.GetString("Button_SelectNone", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Today.
+        /// </summary>
+        public static string Button_Today {
+            get {
+                return ResourceManager.GetString("Button_Today", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to All promoters.
         /// </summary>
         public static string ListItem_All_Promoters {

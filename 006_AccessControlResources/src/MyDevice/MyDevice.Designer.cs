@@ -51,11 +51,137 @@ namespace AccessControl.Resources.MyDevice {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Save.
+        /// </summary>
+        public static string Button_Save {
+            get {
+                return ResourceManager.GetString("Button_Save", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Device id.
+        /// </summary>
+        public static string Label_DeviceId {
+            get {
+                return ResourceManager.GetString("Label_DeviceId", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Device name.
+        /// </summary>
+        public static string Label_DeviceName {
+            get {
+                return ResourceManager.GetString("Label_DeviceName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Device number.
+        /// </summary>
+        public static string Label_DeviceNumber {
+            get {
+                return ResourceManager.GetString("Label_DeviceNumber", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Event updates every (minutes).
+        /// </summary>
+        public static string Label_EventConfigurationSyncRate {
+            get {
+                return ResourceManager.GetString("Label_EventConfigurationSyncRate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Language.
+        /// </summary>
+        public static string Label_Language {
+            get {
+                return ResourceManager.GetString("Label_Language", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Maximum barcode length.
+        /// </summary>
+        public static string Label_MaxBarcodeCharacters {
+            get {
+                return ResourceManager.GetString("Label_MaxBarcodeCharacters", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sync every (minutes).
+        /// </summary>
+        public static string Label_RemoteSyncRate {
+            get {
+                return ResourceManager.GetString("Label_RemoteSyncRate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Theme.
+        /// </summary>
+        public static string Label_Theme {
+            get {
+                return ResourceManager.GetString("Label_Theme", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Use the front camera.
+        /// </summary>
+        public static string Label_UseFrontCamera {
+            get {
+                return ResourceManager.GetString("Label_UseFrontCamera", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Use NFC.
+        /// </summary>
+        public static string Label_UseNfc {
+            get {
+                return ResourceManager.GetString("Label_UseNfc", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to My device.
         /// </summary>
         public static string Page_Title {
             get {
                 return ResourceManager.GetString("Page_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Dark.
+        /// </summary>
+        public static string Theme_Dark {
+            get {
+                return ResourceManager.GetString("Theme_Dark", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Light.
+        /// </summary>
+        public static string Theme_Light {
+            get {
+                return ResourceManager.GetString("Theme_Light", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to System.
+        /// </summary>
+        public static string Theme_Unspecified {
+            get {
+                return ResourceManager.GetString("Theme_Unspecified", resourceCulture);
             }
         }
     }

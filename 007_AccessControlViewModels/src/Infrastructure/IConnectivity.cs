@@ -4,7 +4,10 @@ public enum ConnectivityType
 {
     NONE,
     CELLULAR,
-    WIFI
+    WIFI,
+    Disconnected = NONE,
+    Cellular = CELLULAR,
+    Wifi = WIFI,
 }
 
 /// <summary>

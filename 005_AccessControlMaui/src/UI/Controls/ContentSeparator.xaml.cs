@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 
 namespace AccessControl.Maui.UI.Controls;
 
-[XamlFilePath("UI\\Controls\\ContentSeparator.xaml")]
 public partial class ContentSeparator : global::Microsoft.Maui.Controls.ContentView
 {
 	/// <summary>

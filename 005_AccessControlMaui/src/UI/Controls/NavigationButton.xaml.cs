@@ -5,7 +5,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace AccessControl.Maui.UI.Controls;
 
-[XamlFilePath("UI\\Controls\\NavigationButton.xaml")]
 public partial class NavigationButton : global::Microsoft.Maui.Controls.ContentView
 {
     public static readonly BindableProperty LabelProperty = BindableProperty.Create(nameof(Label), typeof(string), typeof(NavigationButton), string.Empty, BindingMode.OneWay);

@@ -1,4 +1,5 @@
 using AccessControl.Maui.Extensions;
+using ServiceProvider = AccessControl.Maui.Extensions.ServiceProvider;
 using AccessControl.Maui.Infrastructure;
 using System.Globalization;
 

@@ -1,7 +1,7 @@
 namespace AccessControl.Maui.UI.Pages.DownloadItemSelection;
 
 using Controls;
-using Extensions;
+using AccessControl.Maui.Extensions;
 using ViewModels.DownloadItemSelection;
 using ViewModels.DownloadItemSelection.ListItems;
 using Microsoft.Maui;

@@ -1,6 +1,8 @@
 using AccessControl.Maui.Extensions;
 using AccessControl.Maui.UI.Converters;
+using AccessControl.Maui.UI.Lifecycle;
 using AccessControl.ViewModels.DownloadItemSelection;
+using AccessControl.ViewModels.DownloadItemSelection.ListItems;
 using Microsoft.Maui.Controls.Xaml;
 
 namespace AccessControl.Maui.UI.Pages.DownloadItemSelection;
@@ -8,6 +10,29 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection;
 [QueryProperty(nameof(AreaConfigurationSearchViewModel.SelectedPromoter), nameof(AreaConfigurationSearchViewModel.SelectedPromoter))]
 public partial class AreaConfigurationSearchPage : ContentPage
 {
+    public AreaConfigurationSearchPage(AreaConfigurationSearchViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = viewModel ?? throw new ArgumentNullException(nameof(viewModel));
+        this.AttachLifecycleToViewModel(viewModel);
+    }
+
+    /// <summary>
+    /// Set by Shell navigation when a promoter is chosen on the promoter page.
+    /// </summary>
+    public PromoterSearchResultItemViewModel SelectedPromoter
+    {
+        set
+        {
+            if (BindingContext is AreaConfigurationSearchViewModel viewModel)
+            {
+                viewModel.SetPromoter(value);
+            }
+        }
+    }
+
+    private object LoadAreaConfigurationItemTemplate() => new AreaConfigurationItemTemplate().LoadDataTemplate();
+
     private void InitializeComponent()
     {
         NavigationPage.SetHasNavigationBar(this, true);

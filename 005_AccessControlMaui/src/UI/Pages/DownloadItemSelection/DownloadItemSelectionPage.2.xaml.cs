@@ -5,8 +5,6 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection
     using AccessControl.ViewModels.DownloadItemSelection.ListItems;
     using Microsoft.Extensions.Logging;
 
-    [QueryProperty(nameof(ItemViewModel.SelectedEvents), nameof(ItemViewModel.SelectedEvents))]
-    [QueryProperty(nameof(ItemViewModel.SelectedAreaConfiguration), nameof(ItemViewModel.SelectedAreaConfiguration))]
     public partial class DownloadItemSelectionPage : ContentPage
     {
         /// <summary>

@@ -1,9 +1,7 @@
+using AccessControl.Maui.UI.DataTemplateSelectors;
 using AccessControl.Maui.UI.Lifecycle;
 using AccessControl.ViewModels.DownloadItemSelection;
 using AccessControl.ViewModels.DownloadItemSelection.ListItems;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Extensions;
 
 namespace AccessControl.Maui.UI.Pages.DownloadItemSelection;
 
@@ -14,6 +12,7 @@ public partial class DownloadItemSelectionPage : ContentPage
     public DownloadItemSelectionPage(DownloadItemSelectionViewModel viewModel)
     {
         InitializeComponent();
+        ((DownloadSelectionDataTemplateSelector)Resources["ItemTemplateSelector"]).Events = CreateEventSelectionItemTemplate();
         BindingContext = viewModel;
         this.AttachLifecycleToViewModel(viewModel);
     }

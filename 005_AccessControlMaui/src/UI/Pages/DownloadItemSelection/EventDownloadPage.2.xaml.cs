@@ -194,4 +194,26 @@ public partial class EventDownloadPage : ContentPage
 
         return default;
     }
+
+    /// <summary>
+    /// The row template of the area jobs list.
+    /// </summary>
+    private sealed class AreaJobTemplate
+    {
+        internal object[] parentValues;
+        internal EventDownloadPage root;
+
+        internal object LoadDataTemplate() => new DownloadJobTemplate(root).LoadDataTemplate();
+    }
+
+    /// <summary>
+    /// The row template of the event jobs list.
+    /// </summary>
+    private sealed class EventJobTemplate
+    {
+        internal object[] parentValues;
+        internal EventDownloadPage root;
+
+        internal object LoadDataTemplate() => new DownloadJobTemplate(root).LoadDataTemplate();
+    }
 }

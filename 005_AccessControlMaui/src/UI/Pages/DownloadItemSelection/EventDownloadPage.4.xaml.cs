@@ -157,12 +157,12 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection
                 Grid.SetRow(activityIndicator, 0);
                 Grid.SetRowSpan(activityIndicator, 3);
                 Grid.SetColumn(activityIndicator, 2);
-                // Spins only while Status equals JobStatus.Running; the converter compares the
+                // Spins only while Status equals JobStatus.InProgress; the converter compares the
                 // bound enum with the parameter.
                 activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty,
                     new Binding(nameof(IDownloadJob.Status),
                         converter: Resource<IValueConverter>("EnumEqualityConverter"),
-                        converterParameter: JobStatus.Running));
+                        converterParameter: JobStatus.InProgress));
                 // Dark spinner on the light theme and light spinner on the dark theme, so it stays
                 // visible against the row background.
                 activityIndicator.SetAppThemeColor(ActivityIndicator.ColorProperty,
@@ -185,7 +185,7 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection
                 // through the row's binding context.
                 retryButton.SetBinding(Button.CommandProperty, nameof(IDownloadJob.RetryCommand));
                 // Visible when either child binding is true, so the button shows for both Failed
-                // and Cancelled and stays hidden for Running and Completed.
+                // and Cancelled and stays hidden for InProgress and Succeeded.
                 var retryVisibility = new MultiBinding
                 {
                     Converter = Resource<IMultiValueConverter>("BooleanOrConverter")
@@ -208,7 +208,7 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection
                 completedLayout.SetBinding(VisualElement.IsVisibleProperty,
                     new Binding(nameof(IDownloadJob.Status),
                         converter: Resource<IValueConverter>("EnumEqualityConverter"),
-                        converterParameter: JobStatus.Completed));
+                        converterParameter: JobStatus.Succeeded));
 
                 var completedIcon = new Label
                 {

@@ -26,6 +26,7 @@ public partial class EventSearchPage : ContentPage
     public EventSearchPage(EventSearchViewModel viewModel)
     {
         InitializeComponent();
+        searchResults.ItemTemplate = new DataTemplate(new EventSearchResultTemplate(this).LoadDataTemplate);
 
         BindingContext = viewModel;
 

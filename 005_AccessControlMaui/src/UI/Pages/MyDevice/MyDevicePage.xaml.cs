@@ -1,12 +1,10 @@
 namespace AccessControl.Maui.UI.Pages.MyDevice;
 
 using Data.Model;
-using Extensions;
+using AccessControl.Maui.Extensions;
+using ServiceProvider = AccessControl.Maui.Extensions.ServiceProvider;
 using Infrastructure;
-using Resources.Strings;
 using Lifecycle;
-using DorvoTia.Maui.Core.Constants;
-using Setup;
 using ViewModels.MyDevice;
 
 [QueryProperty(nameof(SelectedLanguage), nameof(SelectedLanguage))]

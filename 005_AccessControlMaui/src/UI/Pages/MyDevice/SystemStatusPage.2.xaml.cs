@@ -1,4 +1,5 @@
 using AccessControl.ViewModels.Infrastructure;
+using IBattery = AccessControl.ViewModels.Infrastructure.IBattery;
 using AccessControl.ViewModels.MyDevice;
 using CommunityToolkit.Maui.Converters;
 
@@ -10,6 +11,8 @@ public partial class SystemStatusPage : ContentPage
     /// Builds the page in code. Bindings name only a path, so they resolve against whatever
     /// BindingContext is assigned later.
     /// </summary>
+    private Button btnGoToLoginPage;
+
     private void InitializeComponent()
     {
         Title = "System status";
@@ -38,7 +41,7 @@ public partial class SystemStatusPage : ContentPage
         var batteryHealth = CreateBatteryLabel(nameof(IBattery.Health));
         var powerSource = CreateBatteryLabel(nameof(IBattery.PowerSource));
 
-        var loginButton = new Button { Text = "Go to login" };
+        var loginButton = btnGoToLoginPage = new Button { Text = "Go to login" };
         loginButton.SetBinding(Button.CommandProperty, nameof(SystemStatusViewModel.GoToLoginPageCommand));
 
         Content = new ScrollView

@@ -1,6 +1,5 @@
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using AccessControl.Maui.UI.Infrastructure.Mvvm;
 using AccessControl.ViewModels.Scan;
 using DorvoTia.Scanning.Models;
 

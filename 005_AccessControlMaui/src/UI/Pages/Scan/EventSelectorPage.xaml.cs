@@ -2,7 +2,6 @@ namespace AccessControl.Maui.UI.Pages.Scan;
 
 
 using AccessControl.Maui.UI.Lifecycle;
-using AccessControl.Maui.UI.Navigation;
 using AccessControl.ViewModels.Scan;
 
 public partial class EventSelectorPage : ContentPage, IQueryAttributable

@@ -150,7 +150,7 @@ public partial class LockPage : ContentPage
     {
         return new Style (typeof (Label)) {
             Triggers = {
-                CreateModeTrigger (LockMode.Confirm, confirmKey),
+                CreateModeTrigger (LockMode.ReenterPasscode, confirmKey),
                 CreateModeTrigger (LockMode.Unlock, unlockKey),
             },
         };

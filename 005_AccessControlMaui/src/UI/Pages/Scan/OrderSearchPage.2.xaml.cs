@@ -1,4 +1,5 @@
 using AccessControl.Maui.UI.Controls;
+using AccessControl.Maui.UI.Lifecycle;
 using AccessControl.ViewModels.Scan;
 using DorvoTia.Scanning;
 
@@ -22,10 +23,18 @@ public partial class OrderSearchPage : ContentPage, IQueryAttributable
             throw new ArgumentNullException(nameof(query));
         }
 
-        // A new view model is built for each navigation, so returning with another barcode
+        // A new view model is resolved for each navigation, so returning with another barcode
         // replaces the previous search rather than reusing it.
-        BindingContext = new OrderSearchViewModel(barcode: barcode);
+        var viewModel = AccessControl.Maui.Extensions.ServiceProvider.GetService<OrderSearchViewModel>();
+        BindingContext = viewModel;
+        this.AttachLifecycleToViewModel(viewModel, () => barcode);
     }
+
+    public string Barcode { get; set; }
+
+    private SearchBar EntrySearch;
+
+    private object LoadSearchedBarcodeTemplate() => CreateSearchedBarcodeTemplate().CreateContent();
 
     private void TapGestureRecognizer_Tapped(object? sender, TappedEventArgs e)
     {

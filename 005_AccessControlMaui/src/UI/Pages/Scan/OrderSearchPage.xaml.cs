@@ -5,7 +5,7 @@ using Controls;
 using Controls.Scanning;
 using CommunityToolkit.Mvvm.Input;
 using Converters;
-using Extensions;
+using AccessControl.Maui.Extensions;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

@@ -2,8 +2,6 @@ using AccessControl.Maui.Extensions;
 using AccessControl.Maui.UI.Controls;
 using AccessControl.Maui.UI.Controls.Scanning;
 using AccessControl.Maui.UI.Converters;
-using AccessControl.Maui.UI.Pages.Base;
-using AccessControl.Maui.UI.Pages.Menu;
 using AccessControl.ViewModels.Scan;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -190,5 +188,50 @@ public partial class ScanHistoryPage : ContentPage, IQueryAttributable
         // throws on the cast and a reference type comes back null.
         Application.Current.Resources.TryGetValue(key, out var value);
         return (T)value;
+    }
+
+    /// <summary>
+    /// One row of the history: the scan's result colour, barcode, time, action, area, entrance and
+    /// device, with a button to the barcode's own history when the scan has an event.
+    /// </summary>
+    private sealed class ItemTemplateLoader
+    {
+        internal object[] parentValues;
+        internal ScanHistoryPage root;
+
+        internal object LoadDataTemplate()
+        {
+            var grid = new Grid
+            {
+                ColumnSpacing = 6,
+                Padding = GetResource<Thickness>("Space_S"),
+                ColumnDefinitions = { new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Auto), new ColumnDefinition(60), new ColumnDefinition(GridLength.Star) },
+                RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Star) },
+            };
+            grid.SetBinding(VisualElement.BackgroundColorProperty, new Binding("ScanResult", converter: (IValueConverter)root.Resources["ScanResultTypeToColorConverter"]));
+
+            var historyButton = new Button { Text = GetResource<string>("IconClockRotateLeft"), Style = GetResource<Style>("IconButtonStyle"), TextColor = Colors.White };
+            historyButton.SetBinding(VisualElement.IsVisibleProperty, "HasEvent");
+            historyButton.SetBinding(Button.CommandProperty, new Binding("GoToBarcodeScanHistoryCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ScanHistoryViewModel))));
+            historyButton.SetBinding(Button.CommandParameterProperty, "BarcodeId");
+            grid.Add(historyButton, 0, 0);
+            Grid.SetRowSpan(historyButton, 2);
+
+            grid.Add(Row("Barcode", "ContentPrimaryLabelStyle"), 1, 0);
+            grid.Add(Row("ScanDate", "ContentPrimaryLabelStyle", "{0:HH\\:mm}"), 2, 0);
+            grid.Add(Row("ActionText", "CaptionPrimaryLabelStyle"), 3, 0);
+            var place = new HorizontalStackLayout { Spacing = 4, Children = { Row("Area", "CaptionPrimaryLabelStyle"), Row("Entrance", "CaptionSecondaryLabelStyle") } };
+            grid.Add(place, 1, 1);
+            grid.Add(Row("Device", "CaptionPrimaryLabelStyle"), 3, 1);
+
+            return new VerticalStackLayout { grid, new ContentSeparator() };
+        }
+
+        private static Label Row(string path, string styleKey, string stringFormat = null)
+        {
+            var label = new Label { Style = GetResource<Style>(styleKey), VerticalOptions = LayoutOptions.Center, TextColor = Colors.White };
+            label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: stringFormat));
+            return label;
+        }
     }
 }

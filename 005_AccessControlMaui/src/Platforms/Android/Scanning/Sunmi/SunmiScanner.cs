@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Application = global::Android.App.Application;
 using AccessControl.ViewModels.Infrastructure.Scanning;
 
 namespace AccessControl.Maui.Platforms.Android.Scanning.Sunmi
