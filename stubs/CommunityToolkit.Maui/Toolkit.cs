@@ -100,7 +100,7 @@ namespace CommunityToolkit.Maui.Views
     {
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(IView), typeof(Expander), propertyChanged: (b, _, _) => ((Expander)b).Arrange());
 
-        public static readonly BindableProperty BodyProperty = BindableProperty.Create(nameof(Content), typeof(IView), typeof(Expander), propertyChanged: (b, _, _) => ((Expander)b).Arrange());
+        public static readonly new BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(IView), typeof(Expander), propertyChanged: (b, _, _) => ((Expander)b).Arrange());
 
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(nameof(IsExpanded), typeof(bool), typeof(Expander), false, BindingMode.TwoWay, propertyChanged: (b, _, _) => ((Expander)b).Arrange());
 
@@ -109,9 +109,7 @@ namespace CommunityToolkit.Maui.Views
         public Expander()
         {
             base.Content = _layout;
-            var tap = new TapGestureRecognizer();
-            tap.Tapped += (_, _) => IsExpanded = !IsExpanded;
-            _layout.GestureRecognizers.Add(tap);
+            _layout.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsExpanded = !IsExpanded) });
         }
 
         public IView Header
@@ -122,8 +120,8 @@ namespace CommunityToolkit.Maui.Views
 
         public new IView Content
         {
-            get => (IView)GetValue(BodyProperty);
-            set => SetValue(BodyProperty, value);
+            get => (IView)GetValue(ContentProperty);
+            set => SetValue(ContentProperty, value);
         }
 
         public bool IsExpanded

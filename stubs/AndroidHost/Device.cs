@@ -1,0 +1,293 @@
+// Stand-in for the Android host: it does the device's part in running the app. It installs the
+// platform services, creates MainApplication (which builds the app through
+// MauiProgram.CreateMauiApp), opens the app's window and starts it, then turns input into what a
+// device would send: taps, typing, scanner broadcasts, NFC tags and back presses.
+using System.Reflection;
+using AccessControl.Maui;
+using Android.Content;
+using Android.Nfc;
+using Microsoft.Maui.Controls.Internals;
+
+namespace AndroidHost;
+
+public sealed class DeviceOptions
+{
+    /// <summary>Android's Build.Brand; it picks the hardware scanner (ZEBRA, SUNMI, anything else).</summary>
+    public string Brand { get; set; } = "ZEBRA";
+
+    public string Model { get; set; } = "TC52";
+
+    public string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "accesscontrol-device");
+
+    public Version AppVersion { get; set; } = new(1, 0);
+}
+
+/// <summary>An alert the app shows, waiting for a button to be pressed.</summary>
+public sealed class Alert(string title, string message, string accept, string? cancel, Action<bool> answer)
+{
+    public string Title { get; } = title;
+    public string Message { get; } = message;
+    public string Accept { get; } = accept;
+    public string? Cancel { get; } = cancel;
+    public void Answer(bool accepted) => answer(accepted);
+    public override string ToString() => $"{Title}: {Message} [{Accept}{(Cancel is null ? "" : $" | {Cancel}")}]";
+}
+
+public sealed class HostDevice
+{
+    private readonly List<Alert> _alerts = [];
+
+    private HostDevice(DeviceOptions options)
+    {
+        Options = options;
+        Main = new MainLoop();
+        Essentials = new Essentials(options.DataDirectory, options.AppVersion, options.Brand, options.Model);
+    }
+
+    public DeviceOptions Options { get; }
+    public MainLoop Main { get; }
+    public Essentials Essentials { get; }
+    public MainApplication Application { get; private set; } = null!;
+    public IServiceProvider Services => Application.Services;
+    public Window Window { get; private set; } = null!;
+    public MainActivity Activity { get; private set; } = null!;
+    public List<Exception> Crashes { get; } = [];
+
+    public AppShell Shell => (AppShell)Window.Page!;
+
+    public Page? CurrentPage => Main.Invoke(() => (Page?)Window.Navigation.ModalStack.LastOrDefault() ?? Shell.CurrentPage);
+
+    public IReadOnlyList<Alert> Alerts { get { lock (_alerts) return _alerts.ToList(); } }
+
+    /// <summary>Powers the device on and starts the app.</summary>
+    public static HostDevice Start(DeviceOptions? options = null)
+    {
+        var device = new HostDevice(options ?? new DeviceOptions());
+        device.Main.Crashed += device.Crashes.Add;
+        device.Main.Invoke(device.Boot);
+        device.Main.Settle();
+        device.Realize();
+        return device;
+    }
+
+    private void Boot()
+    {
+        Android.OS.Build.Brand = Options.Brand;
+        Android.OS.Build.Device = Options.Model;
+        Essentials.Install(Main);
+        DependencyService.Register<IFontNamedSizeService, FontNamedSizes>();
+
+        Application = new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
+        Android.App.Application.Context = Application;
+        Application.OnCreate();
+
+        var app = Services.GetRequiredService<IApplication>();
+        var mauiContext = new MauiContext(Services);
+        Window = (Window)app.CreateWindow(new ActivationState(mauiContext));
+        var windowHandler = new WindowHandler();
+        windowHandler.SetMauiContext(mauiContext);
+        Window.Handler = windowHandler;
+        SubscribeToAlerts();
+        ((IWindow)Window).Created();
+        ((IWindow)Window).Activated();
+
+        Activity = new MainActivity();
+        Activity.PerformCreate(null);
+        Activity.PerformResume();
+
+        Shell.Navigated += (_, _) => Main.Dispatch(RealizeContent);
+    }
+
+    /// <summary>Builds the page of the shell section shown, as the renderer would.</summary>
+    public void Realize()
+    {
+        Main.Invoke(RealizeContent);
+        Main.Settle();
+    }
+
+    private void RealizeContent()
+    {
+        if (Shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
+        {
+            content.GetOrCreateContent();
+        }
+    }
+
+    /// <summary>Runs an action on the main thread, then lets the app settle.</summary>
+    public void Do(Action action)
+    {
+        Main.Invoke(action);
+        Main.Settle();
+        Realize();
+    }
+
+    public void Navigate(string route) => Do(() => _ = Shell.GoToAsync(route));
+
+    /// <summary>Answers the oldest open alert by its button text; false when no alert has that button.</summary>
+    public bool Answer(string button)
+    {
+        Alert? alert;
+        lock (_alerts)
+        {
+            alert = _alerts.FirstOrDefault(a => string.Equals(a.Accept, button, StringComparison.OrdinalIgnoreCase) || string.Equals(a.Cancel, button, StringComparison.OrdinalIgnoreCase));
+            if (alert is null)
+            {
+                return false;
+            }
+
+            _alerts.Remove(alert);
+        }
+
+        Do(() => alert.Answer(string.Equals(alert.Accept, button, StringComparison.OrdinalIgnoreCase)));
+        return true;
+    }
+
+    /// <summary>Presses the button, list item or menu item showing the text on the page shown.</summary>
+    public bool Tap(string text)
+    {
+        if (Answer(text))
+        {
+            return true;
+        }
+
+        var tapped = Main.Invoke(() =>
+        {
+            var element = Screen.Find(CurrentPage, text);
+            switch (element)
+            {
+                case Button button when button.IsEnabled:
+                    ((IButtonController)button).SendClicked();
+                    return true;
+                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap:
+                    // Raises Tapped and runs the recognizer's command, as a tap on the screen does.
+                    typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(tap, [view, null]);
+                    return true;
+                case { } item when Screen.Collection(item) is { } collection:
+                    Screen.Select(collection, item.BindingContext);
+                    return true;
+            }
+
+            if (Shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items).FirstOrDefault(c => c.Title == text || c.Route == text) is { } content)
+            {
+                _ = Shell.GoToAsync("//" + content.Route);
+                return true;
+            }
+
+            if (Shell.Items.FirstOrDefault(m => m.Title == text && m.GetType().Name == "MenuShellItem") is { } menu)
+            {
+                ((IMenuItemController)menu.GetType().GetProperty("MenuItem")!.GetValue(menu)!).Activate();
+                return true;
+            }
+
+            return false;
+        });
+        Main.Settle();
+        Realize();
+        return tapped;
+    }
+
+    /// <summary>Enters the text into the page's first entry or search bar.</summary>
+    public bool Type(string text)
+    {
+        var typed = Main.Invoke(() =>
+        {
+            if (Screen.Elements(CurrentPage).OfType<InputView>().FirstOrDefault(v => v.IsVisible && v.IsEnabled) is not { } input)
+            {
+                return false;
+            }
+
+            input.Text = text;
+            if (input is SearchBar searchBar)
+            {
+                searchBar.SearchCommand?.Execute(searchBar.SearchCommandParameter ?? text);
+            }
+            else if (input is Entry entry)
+            {
+                entry.SendCompleted();
+            }
+
+            return true;
+        });
+        Main.Settle();
+        return typed;
+    }
+
+    /// <summary>Sends the scanner broadcast of the device's brand, as its scanner would.</summary>
+    public void Scan(string code)
+    {
+        var intent = Options.Brand.ToUpperInvariant() switch
+        {
+            "SUNMI" => new Intent("com.sunmi.scanner.ACTION_DATA_CODE_RECEIVED").PutExtra("data", code),
+            _ => new Intent(AccessControl.Maui.Platforms.Android.Scanning.Zebra.ZebraDataWedgeReceiver.IntentAction)
+                .PutExtra("com.motorolasolutions.emdk.datawedge.source", "scanner")
+                .PutExtra("com.motorolasolutions.emdk.datawedge.label_type", "LABEL-TYPE-CODE128")
+                .PutExtra("com.motorolasolutions.emdk.datawedge.data_string", code),
+        };
+        Do(() => Android.App.Application.Context.SendBroadcast(intent));
+    }
+
+    /// <summary>Holds an NFC tag with the given id (hex) to the device.</summary>
+    public void Nfc(string hex)
+    {
+        var intent = new Intent(NfcAdapter.ActionTagDiscovered).PutExtra(NfcAdapter.ExtraTag, new Tag(Convert.FromHexString(hex)));
+        Do(() => Activity.PerformNewIntent(intent));
+    }
+
+    public void Back() => Do(Activity.OnBackPressed);
+
+    private void SubscribeToAlerts()
+    {
+        var alertManager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(Window)!;
+        var subscriptionType = alertManager.GetType().Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription")!;
+        var proxy = DispatchProxy.Create(subscriptionType, typeof(AlertSubscription));
+        ((AlertSubscription)proxy).Device = this;
+        alertManager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(alertManager, proxy);
+    }
+
+    internal void Show(Alert alert)
+    {
+        lock (_alerts)
+        {
+            _alerts.Add(alert);
+        }
+    }
+
+    /// <summary>Android's named font sizes, in device-independent units.</summary>
+    public sealed class FontNamedSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+            NamedSize.Body => 16, NamedSize.Header => 14, NamedSize.Title => 24, NamedSize.Subtitle => 16, NamedSize.Caption => 12,
+            _ => 14,
+        };
+    }
+
+    /// <summary>The window's platform side: it only carries the MAUI context the pages are made in.</summary>
+    private sealed class WindowHandler() : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowHandler>())
+    {
+        protected override object CreatePlatformElement() => new();
+    }
+
+    /// <summary>Receives the app's alerts and action sheets, as the platform's dialogs would.</summary>
+    public class AlertSubscription : DispatchProxy
+    {
+        internal HostDevice Device { get; set; } = null!;
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            switch (args?[1])
+            {
+                case AlertArguments alert:
+                    Device.Show(new Alert(alert.Title, alert.Message, alert.Accept ?? alert.Cancel, alert.Accept is null ? null : alert.Cancel, alert.SetResult));
+                    break;
+                case ActionSheetArguments sheet:
+                    Device.Show(new Alert(sheet.Title, string.Join(", ", sheet.Buttons), sheet.Buttons.FirstOrDefault() ?? sheet.Cancel, sheet.Cancel,
+                        accepted => sheet.SetResult(accepted ? sheet.Buttons.FirstOrDefault() : sheet.Cancel)));
+                    break;
+            }
+
+            return null;
+        }
+    }
+}
