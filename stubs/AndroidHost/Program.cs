@@ -1,6 +1,6 @@
 // Stand-in for the Android host: the start. It powers a device on, runs the app and reads lines
 // as a device would deliver input:
-//   tap TEXT | type TEXT | scan CODE | nfc HEX | back | offline | online | quit
+//   tap TEXT | type TEXT | scan CODE | nfc HEX | back | wait [SECONDS] | offline | online | quit
 // After each line it prints the page shown: route and title, texts, buttons and alerts.
 // Options: --brand ZEBRA|SUNMI|OTHER  --data DIR  --version 1.0
 using AndroidHost;
@@ -30,6 +30,7 @@ while (Console.ReadLine() is { } line)
         case "scan": device.Scan(argument); break;
         case "nfc": device.Nfc(argument); break;
         case "back": device.Back(); break;
+        case "wait": Thread.Sleep(TimeSpan.FromSeconds(int.TryParse(argument, out var seconds) ? seconds : 2)); device.Realize(); break;
         case "offline": device.Do(() => device.Essentials.Connectivity.Online = false); break;
         case "online": device.Do(() => device.Essentials.Connectivity.Online = true); break;
         case "quit": return;

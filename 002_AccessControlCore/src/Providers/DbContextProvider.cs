@@ -1,5 +1,6 @@
 using AccessControl.Core.Providers.Interfaces;
 using AccessControl.Data.Access.DatabaseContext;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -60,6 +61,13 @@ namespace AccessControl.Core.Providers
             var transaction = GetOrCreateDbContext().Database.CurrentTransaction is null
                 ? GetOrCreateDbContext().Database.BeginTransaction() 
                 : null;
+
+            // The download jobs share this transaction and save in any order, so foreign keys
+            // are checked when it commits.
+            if (transaction != null)
+            {
+                GetOrCreateDbContext().Database.ExecuteSqlRaw("PRAGMA defer_foreign_keys = ON");
+            }
 
             return transaction;
         }

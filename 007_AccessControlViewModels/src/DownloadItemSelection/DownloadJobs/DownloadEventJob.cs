@@ -86,6 +86,7 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
             CancellationToken cancellationToken = default)
         {
             var stopwatch = Stopwatch.StartNew();
+            Status = JobStatus.InProgress;
 
             // Create a new scope since this VM is singleton
             using IServiceScope scope = _serviceScopeFactory.CreateScope();
@@ -243,9 +244,11 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
                 linkedCts.Token.ThrowIfCancellationRequested();
 
                 _downloadEventStatus = DownloadEventStatus.Finished;
+                Status = JobStatus.Step1Succeeded;
             }
             catch (Exception ex)
             {
+                Status = JobStatus.Failed;
                 _logger.LogError(ex, "An error occurred while downloading event {EventId}", _eventId);
                 var tmpStatus = _downloadEventStatus;
                 _downloadEventStatus = DownloadEventStatus.None;
@@ -340,7 +343,10 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
 
             // Scans cannot be installed without a payload, so the job fails here instead.
             if (downloadedEvent == null)
+            {
+                Status = JobStatus.Failed;
                 throw new InvalidOperationException(Download.Error_DownloadScans_Empty);
+            }
 
             // The scans are saved through the install service that step 1 resolved.
             await Task.Run(async () =>
@@ -355,6 +361,7 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
                 .ConfigureAwait(false);
 
             linkedCts.Token.ThrowIfCancellationRequested();
+            Status = JobStatus.Step3Succeeded;
         }
 
         private void DownloadProgress(double progress)

@@ -90,7 +90,7 @@ public partial class EventDownloadPage : ContentPage
 
         var buttonPanel = new StackLayout();
         Grid.SetRow(buttonPanel, 3);
-        buttonPanel.Padding = FindResource<Thickness>("Space_SM");
+        buttonPanel.Padding = FindResource<double>("Space_SM");
 
         var continueButton = new Button();
         continueButton.SetBinding(Button.TextProperty, Localize("Label_FinishedDownload"));

@@ -52,7 +52,7 @@ namespace AccessControl.Maui.UI.Pages.DownloadItemSelection
                         new ColumnDefinition(new GridLength(30))
                     },
                     ColumnSpacing = Resource<double>("Space_S"),
-                    Padding = Resource<Thickness>("Space_SM"),
+                    Padding = Resource<double>("Space_SM"),
                     RowSpacing = Resource<double>("Space_XS")
                 };
 

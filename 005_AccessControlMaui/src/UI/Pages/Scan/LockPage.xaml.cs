@@ -46,8 +46,8 @@ public partial class LockPage : ContentPage
             HorizontalOptions = LayoutOptions.Fill,
             RowSpacing = (double)GetResource ("Space_SM"),
             ColumnSpacing = (double)GetResource ("Space_SM"),
-            Padding = (Thickness)GetResource ("Space_S"),
-            Margin = (Thickness)GetResource ("Space_S"),
+            Padding = (double)GetResource ("Space_S"),
+            Margin = (double)GetResource ("Space_S"),
             RowDefinitions = {
                 new RowDefinition (GridLength.Star),
                 new RowDefinition (GridLength.Star),

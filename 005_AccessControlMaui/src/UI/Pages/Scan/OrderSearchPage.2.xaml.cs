@@ -80,7 +80,7 @@ public partial class OrderSearchPage : ContentPage, IQueryAttributable
                     new RowDefinition(GridLength.Star),
                     new RowDefinition(GridLength.Star)
                 },
-                Padding = GetResource<Thickness>("Space_S"),
+                Padding = GetResource<double>("Space_S"),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 RowSpacing = GetResource<double>("Space_XS")
             };

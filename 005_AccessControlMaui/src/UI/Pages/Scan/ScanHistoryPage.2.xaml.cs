@@ -204,7 +204,7 @@ public partial class ScanHistoryPage : ContentPage, IQueryAttributable
             var grid = new Grid
             {
                 ColumnSpacing = 6,
-                Padding = GetResource<Thickness>("Space_S"),
+                Padding = GetResource<double>("Space_S"),
                 ColumnDefinitions = { new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Auto), new ColumnDefinition(60), new ColumnDefinition(GridLength.Star) },
                 RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Star) },
             };
