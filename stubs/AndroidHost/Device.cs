@@ -75,6 +75,8 @@ public sealed class HostDevice
         Android.OS.Build.Brand = Options.Brand;
         Android.OS.Build.Device = Options.Model;
         Essentials.Install(Main);
+        // The battery's sticky broadcast, as Android keeps it for late receivers.
+        new Android.App.Activity().SendStickyBroadcast(new Intent(Intent.ActionBatteryChanged).PutExtra(Android.OS.BatteryManager.ExtraHealth, (int)Android.OS.BatteryHealth.Good));
         DependencyService.Register<IFontNamedSizeService, FontNamedSizes>();
 
         Application = new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
@@ -87,9 +89,12 @@ public sealed class HostDevice
         var windowHandler = new WindowHandler();
         windowHandler.SetMauiContext(mauiContext);
         Window.Handler = windowHandler;
-        SubscribeToAlerts();
+        var shellHandler = new PageHandler();
+        shellHandler.SetMauiContext(mauiContext);
+        Window.Page!.Handler = shellHandler;
         ((IWindow)Window).Created();
         ((IWindow)Window).Activated();
+        SubscribeToAlerts();
 
         Activity = new MainActivity();
         Activity.PerformCreate(null);
@@ -101,8 +106,7 @@ public sealed class HostDevice
     /// <summary>Builds the page of the shell section shown, as the renderer would.</summary>
     public void Realize()
     {
-        Main.Invoke(RealizeContent);
-        Main.Settle();
+        Do(RealizeContent);
     }
 
     private void RealizeContent()
@@ -116,9 +120,23 @@ public sealed class HostDevice
     /// <summary>Runs an action on the main thread, then lets the app settle.</summary>
     public void Do(Action action)
     {
-        Main.Invoke(action);
+        Report(action);
         Main.Settle();
-        Realize();
+        Report(RealizeContent);
+        Main.Settle();
+    }
+
+    /// <summary>Runs on the main thread; an exception is reported as the platform reports an unhandled one.</summary>
+    private void Report(Action action)
+    {
+        try
+        {
+            Main.Invoke(action);
+        }
+        catch (Exception ex)
+        {
+            Crashes.Add(ex);
+        }
     }
 
     public void Navigate(string route) => Do(() => _ = Shell.GoToAsync(route));
@@ -173,9 +191,9 @@ public sealed class HostDevice
                 return true;
             }
 
-            if (Shell.Items.FirstOrDefault(m => m.Title == text && m.GetType().Name == "MenuShellItem") is { } menu)
+            if (Shell.Items.Where(m => m.GetType().Name == "MenuShellItem").Select(m => (MenuItem)m.GetType().GetProperty("MenuItem")!.GetValue(m)!).FirstOrDefault(m => m.Text == text) is { } menu)
             {
-                ((IMenuItemController)menu.GetType().GetProperty("MenuItem")!.GetValue(menu)!).Activate();
+                ((IMenuItemController)menu).Activate();
                 return true;
             }
 
@@ -235,6 +253,13 @@ public sealed class HostDevice
 
     public void Back() => Do(Activity.OnBackPressed);
 
+    /// <summary>Powers the device off: the app's sync stops and its main thread ends.</summary>
+    public void Stop()
+    {
+        Main.Invoke(() => Services.GetRequiredService<AccessControl.ViewModels.Sync.ISyncScheduler>().Stop(CancellationToken.None));
+        Main.Stop();
+    }
+
     private void SubscribeToAlerts()
     {
         var alertManager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(Window)!;
@@ -264,9 +289,15 @@ public sealed class HostDevice
     }
 
     /// <summary>The window's platform side: it only carries the MAUI context the pages are made in.</summary>
-    private sealed class WindowHandler() : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowHandler>())
+    private sealed class WindowHandler() : Microsoft.Maui.Handlers.ElementHandler<IElement, object>(new PropertyMapper<IElement, WindowHandler>())
     {
         protected override object CreatePlatformElement() => new();
+    }
+
+    /// <summary>The shell's platform side: with it the shell counts as shown, so its alerts are raised.</summary>
+    private sealed class PageHandler() : Microsoft.Maui.Handlers.ViewHandler<IView, object>(new PropertyMapper<IView, PageHandler>())
+    {
+        protected override object CreatePlatformView() => new();
     }
 
     /// <summary>Receives the app's alerts and action sheets, as the platform's dialogs would.</summary>

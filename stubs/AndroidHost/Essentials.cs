@@ -37,12 +37,23 @@ public sealed class DeviceBattery : IBattery
     public BatteryState State { get; set; } = BatteryState.Discharging;
     public BatteryPowerSource PowerSource { get; set; } = BatteryPowerSource.Battery;
     public EnergySaverStatus EnergySaverStatus { get; set; } = EnergySaverStatus.Off;
-    public event EventHandler<BatteryInfoChangedEventArgs>? BatteryInfoChanged;
+    private EventHandler<BatteryInfoChangedEventArgs>? _batteryInfoChanged;
+
+    /// <summary>A new listener hears the current state at once, as Android's sticky broadcast does.</summary>
+    public event EventHandler<BatteryInfoChangedEventArgs>? BatteryInfoChanged
+    {
+        add
+        {
+            _batteryInfoChanged += value;
+            value?.Invoke(this, new BatteryInfoChangedEventArgs(ChargeLevel, State, PowerSource));
+        }
+        remove => _batteryInfoChanged -= value;
+    }
     public event EventHandler<EnergySaverStatusChangedEventArgs>? EnergySaverStatusChanged;
 
     public void Changed()
     {
-        BatteryInfoChanged?.Invoke(this, new BatteryInfoChangedEventArgs(ChargeLevel, State, PowerSource));
+        _batteryInfoChanged?.Invoke(this, new BatteryInfoChangedEventArgs(ChargeLevel, State, PowerSource));
         EnergySaverStatusChanged?.Invoke(this, new EnergySaverStatusChangedEventArgs(EnergySaverStatus));
     }
 }

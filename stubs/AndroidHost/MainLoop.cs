@@ -33,9 +33,19 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
     public bool Dispatch(Action action)
     {
         Interlocked.Increment(ref _posted);
-        _queue.Add(action);
-        return true;
+        try
+        {
+            return _queue.TryAdd(action);
+        }
+        catch (InvalidOperationException)
+        {
+            // The device is off.
+            return false;
+        }
     }
+
+    /// <summary>Ends the loop once the work already posted has run.</summary>
+    public void Stop() => _queue.CompleteAdding();
 
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {

@@ -32,6 +32,15 @@ namespace AccessControl.Core.Configuration
         public bool IgnoreSslCertificateErrors { get; set; }
 
         public Uri PasswordResetUrl { get; set; }
+
+        /// <summary>
+        /// The internet check pings these two hosts, then gets this address.
+        /// </summary>
+        public string InternetCheckHost { get; set; } = "8.8.8.8";
+
+        public string InternetCheckBackupHost { get; set; } = "8.8.4.4";
+
+        public Uri InternetCheckUrl { get; set; } = new("https://google.com");
     }
 
     public class EventSelectorOptions

@@ -26,6 +26,7 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
     private readonly IConnectivity _connectivity;
 
     private readonly string _apiHost;
+    private readonly EndpointOptions _endpointOptions;
 
     [ObservableProperty]
     private IBattery _battery;
@@ -69,6 +70,7 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
         // Also throws when the options hold no ApiUrl, not only when the options themselves are
         // null.
         _apiHost = endpointOptions?.Value?.ApiUrl?.Host?.ToString() ?? throw new ArgumentNullException(nameof(endpointOptions));
+        _endpointOptions = endpointOptions.Value;
 
         // The interval is in milliseconds: 15 * 1000 = 15 seconds.
         _timer = new(15 * 1000);
@@ -172,8 +174,8 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
     {
         try
         {
-            // Ping Google (8.8.8.8)
-            var dummyHost = "8.8.8.8";
+            // The hosts and the address checked come from the endpoint settings.
+            var dummyHost = _endpointOptions.InternetCheckHost;
 
             // Internet counts as up only when both pings succeed and the HTTP request returns 200.
             var pingLiveDNS = new Ping().Send(dummyHost);
@@ -184,8 +186,7 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
                 return;
             }
 
-            // Ping Google (8.8.4.4)
-            dummyHost = "8.8.4.4";
+            dummyHost = _endpointOptions.InternetCheckBackupHost;
 
             var pingBackupDNS = new Ping().Send(dummyHost);
 
@@ -196,7 +197,7 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
             }
 
             using var httpClient = new HttpClient();
-            var response = httpClient.GetAsync("https://google.com").ConfigureAwait(false).GetAwaiter().GetResult();
+            var response = httpClient.GetAsync(_endpointOptions.InternetCheckUrl).ConfigureAwait(false).GetAwaiter().GetResult();
 
             InternetConnection = response.StatusCode == System.Net.HttpStatusCode.OK;
         }
