@@ -1,6 +1,7 @@
 using AccessControl.Maui;
 using AccessControl.ViewModels.Auth;
 using AccessControl.ViewModels.MyDevice;
+using DorvoTia.ApiClient.AccessControl;
 
 namespace AccessControl.Tests;
 
@@ -106,5 +107,25 @@ public class SignInTests
 
         app.WaitFor(() => app.Store.Logs.Any(l => l.Authenticated) && app.Store.Logs.Any(l => !l.Authenticated));
         Assert.All(app.Store.Logs.SelectMany(l => l.Logs.Logs), line => Assert.DoesNotContain("[Debug]", line));
+    }
+
+    [Fact]
+    public void ExpiredTokenIsRefreshedAndARefusedRefreshSignsOut()
+    {
+        using var app = RunningApp.SignedIn();
+        var firstToken = app.Database().UserSettings.Single().Token;
+
+        app.SignIn.ExpireAccessTokens();
+        var sites = app.Get<IAccessControlApiClient>().GetPartnerSitesAsync().GetAwaiter().GetResult();
+
+        Assert.Equal(2, sites.PartnerSites.Count);
+        app.WaitFor(() => app.Database().UserSettings.Single().Token != firstToken);
+
+        app.SignIn.ExpireAccessTokens();
+        app.SignIn.RevokeRefreshTokens();
+        app.SignIn.Options.Refuse = true;
+        Assert.ThrowsAny<Exception>(() => app.Get<IAccessControlApiClient>().GetPartnerSitesAsync().GetAwaiter().GetResult());
+
+        app.WaitFor(() => app.Route == "//Login");
     }
 }

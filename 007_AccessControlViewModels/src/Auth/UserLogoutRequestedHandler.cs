@@ -43,7 +43,12 @@ public class UserLogoutRequestedHandler : INotificationHandler<UserLogoutRequest
             // logout cannot stop the cleanup halfway. The user is cleared last, so IsLoggedIn
             // stays true until the rest is done.
             await _syncScheduler.Stop(CancellationToken.None);
-            await _deviceUpdateService.UnregisterUserWithDevice();
+            // An expired session can no longer reach the server, so the device stays registered
+            // there; asking would only expire the session again.
+            if (notification.Reason != LogoutReason.SessionExpired)
+            {
+                await _deviceUpdateService.UnregisterUserWithDevice();
+            }
             await _appSettingsService.HandleUserLoggedOutAsync(CancellationToken.None);
             await _authContext.ResetLoggedInUserAsync(CancellationToken.None);
         }
