@@ -256,7 +256,8 @@ public sealed class HostDevice
     /// <summary>Powers the device off: the app's sync stops and its main thread ends.</summary>
     public void Stop()
     {
-        Main.Invoke(() => Services.GetRequiredService<AccessControl.ViewModels.Sync.ISyncScheduler>().Stop(CancellationToken.None));
+        Main.Invoke(() => Essentials.Connectivity.Online = false);
+        Main.Invoke(() => Services.GetRequiredService<AccessControl.ViewModels.Sync.ISyncScheduler>().Stop(CancellationToken.None)).Wait(TimeSpan.FromSeconds(10));
         Main.Stop();
     }
 

@@ -23,7 +23,15 @@ public sealed class RunningApp : IDisposable
         Server.StartAsync().GetAwaiter().GetResult();
         options.DataDirectory = _dataDirectory;
         Options = options;
-        Device = HostDevice.Start(options);
+        try
+        {
+            Device = HostDevice.Start(options);
+        }
+        catch
+        {
+            Server.StopAsync().GetAwaiter().GetResult();
+            throw;
+        }
     }
 
     public WebApplication Server { get; }
@@ -43,9 +51,26 @@ public sealed class RunningApp : IDisposable
     public static RunningApp SignedIn(Action<Seed>? changeSeed = null, DeviceOptions? options = null)
     {
         var app = Start(changeSeed, options);
-        app.Device.Tap("Sign In");
-        app.WaitFor(() => app.Route == "//DownloadItemSelection");
-        return app;
+        return app.Try(() =>
+        {
+            app.Device.Tap("Sign In");
+            app.WaitFor(() => app.Route == "//DownloadItemSelection");
+        });
+    }
+
+    /// <summary>Runs further steps of the set-up; the app is shut down when one fails.</summary>
+    public RunningApp Try(Action steps)
+    {
+        try
+        {
+            steps();
+            return this;
+        }
+        catch
+        {
+            Dispose();
+            throw;
+        }
     }
 
     /// <summary>Turns the device off and on again, keeping its data.</summary>
@@ -85,6 +110,48 @@ public sealed class RunningApp : IDisposable
         Device.Stop();
         Server.StopAsync().GetAwaiter().GetResult();
         SqliteConnection.ClearAllPools();
-        try { Directory.Delete(_dataDirectory, true); } catch (IOException) { }
+    }
+}
+
+/// <summary>The steps a user takes to choose and download events, as on the device.</summary>
+public static class Steps
+{
+    /// <summary>Searches the events and adds the named ones to the download selection, which they replace.</summary>
+    public static void AddEvents(this RunningApp app, params string[] names)
+    {
+        app.Device.Do(() => app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.DownloadItemSelectionViewModel>().AddEventsCommand.Execute(null));
+        app.WaitFor(() => app.Route.EndsWith("/EventSearch"));
+        var search = app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.EventSearchViewModel>();
+        app.WaitFor(() => search.Initialized && search.IsActive);
+        app.Device.Do(() => search.End = new DateTime(2027, 1, 31));
+        app.WaitFor(() => names.All(name => search.Events.Any(e => e.EventName == name)));
+        foreach (var name in names)
+        {
+            Assert.True(app.Device.Tap(name));
+        }
+
+        app.Device.Tap("Add");
+        app.WaitFor(() => app.Route == "//DownloadItemSelection");
+    }
+
+    /// <summary>Downloads the selection and starts scanning.</summary>
+    public static void DownloadAndStartScanning(this RunningApp app)
+    {
+        app.Device.Tap("Download");
+        app.WaitFor(() => app.Route.EndsWith("/EventDownload"));
+        var download = app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.EventDownloadViewModel>();
+        app.WaitFor(() => download.CanContinue, 60);
+        app.Device.Tap("Finished Downloading");
+        app.WaitFor(() => app.Route == "//Scan/Scanning");
+    }
+
+    public static RunningApp Downloaded(params string[] events)
+    {
+        var app = RunningApp.SignedIn();
+        return app.Try(() =>
+        {
+            app.AddEvents(events);
+            app.DownloadAndStartScanning();
+        });
     }
 }

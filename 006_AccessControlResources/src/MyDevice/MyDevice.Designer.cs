@@ -87,7 +87,7 @@ namespace AccessControl.Resources.MyDevice {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Event updates every (minutes).
+        ///   Looks up a localized string similar to Event updates every (seconds).
         /// </summary>
         public static string Label_EventConfigurationSyncRate {
             get {
@@ -114,7 +114,7 @@ namespace AccessControl.Resources.MyDevice {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Sync every (minutes).
+        ///   Looks up a localized string similar to Sync every (seconds).
         /// </summary>
         public static string Label_RemoteSyncRate {
             get {
