@@ -202,10 +202,18 @@ public partial class AppShell : Shell
 
     /// <summary>
     /// Matches by substring of the target location, so a route name contained in a longer route
-    /// name also counts as involved.
+    /// name also counts as involved. A pop ("..") names no route, so the page under the current
+    /// one is its target.
     /// </summary>
     private bool IsRouteInvolved(ShellNavigatingEventArgs args, params string[] routes)
     {
-        return routes.Any(args.Target.Location.OriginalString.Contains);
+        var target = args.Target.Location.OriginalString;
+        if (target == "..")
+        {
+            var current = args.Current.Location.OriginalString;
+            target = current[..Math.Max(current.LastIndexOf('/'), 0)];
+        }
+
+        return routes.Any(target.Contains);
     }
 }

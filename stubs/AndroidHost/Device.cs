@@ -53,6 +53,9 @@ public sealed class HostDevice
     public MainActivity Activity { get; private set; } = null!;
     public List<Exception> Crashes { get; } = [];
 
+    /// <summary>Every location the shell has shown, oldest first.</summary>
+    public List<string> Visited { get; } = [];
+
     public AppShell Shell => (AppShell)Window.Page!;
 
     public Page? CurrentPage => Main.Invoke(() => (Page?)Window.Navigation.ModalStack.LastOrDefault() ?? Shell.CurrentPage);
@@ -100,7 +103,15 @@ public sealed class HostDevice
         Activity.PerformCreate(null);
         Activity.PerformResume();
 
-        Shell.Navigated += (_, _) => Main.Dispatch(RealizeContent);
+        Shell.Navigated += (_, e) =>
+        {
+            lock (Visited)
+            {
+                Visited.Add(e.Current.Location.ToString());
+            }
+
+            Main.Dispatch(RealizeContent);
+        };
     }
 
     /// <summary>Builds the page of the shell section shown, as the renderer would.</summary>

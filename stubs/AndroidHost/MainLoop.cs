@@ -82,7 +82,7 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
         var wait = quiet ?? TimeSpan.FromMilliseconds(300);
         // Quiet means nothing was posted over three checks in a row; work on other threads (a
         // network call, say) posts its result back here when it ends.
-        var deadline = DateTime.UtcNow.AddSeconds(10);
+        var deadline = DateTime.UtcNow.AddSeconds(3);
         var quietChecks = 0;
         while (quietChecks < 3 && DateTime.UtcNow < deadline)
         {
