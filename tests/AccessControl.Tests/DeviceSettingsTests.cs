@@ -1,0 +1,50 @@
+using System.Globalization;
+using AccessControl.Core.Services.Interfaces;
+using AccessControl.ViewModels.MyDevice;
+
+namespace AccessControl.Tests;
+
+/// <summary>The device settings page and the language choice.</summary>
+public class DeviceSettingsTests
+{
+    [Fact]
+    public void RenameTheDeviceAndChangeTheSyncRateAreKeptAfterLeavingThePage()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        app.Device.Navigate("//MyDevice");
+        app.WaitFor(() => app.Route == "//MyDevice");
+        var settings = app.ViewModel<MyDeviceViewModel>();
+        app.WaitFor(() => settings.User != null && settings.SelectedRemoteSyncRate > 0);
+
+        app.Device.Do(() =>
+        {
+            settings.DeviceFriendlyName = "Gate 5";
+            settings.SaveDeviceChangesCommand.Execute(null);
+        });
+        app.WaitFor(() => app.Store.Devices.Single().Name == "Gate 5");
+        app.Device.Do(() => settings.SelectedRemoteSyncRate = 60);
+        app.Device.Navigate("//Scan/Scanning");
+
+        app.WaitFor(() => app.Database().UserConfigurations.Single().RemoteSyncRate == 60);
+        Assert.Equal("Gate 5", app.Database().Devices.Single().Name);
+    }
+
+    [Fact]
+    public void ChosenLanguageIsSavedAndSetsTheCulture()
+    {
+        using var app = RunningApp.SignedIn();
+        app.Device.Navigate("//MyDevice");
+        app.WaitFor(() => app.Route == "//MyDevice");
+        var settings = app.ViewModel<MyDeviceViewModel>();
+        app.WaitFor(() => settings.User != null);
+
+        app.Device.Do(() => settings.ChangeLanguageCommand.Execute(null));
+        app.WaitFor(() => app.Route.EndsWith("/LanguageSelection"));
+        var languages = app.ViewModel<LanguageSelectorViewModel>();
+        app.Device.Do(() => languages.SelectLanguageCommand.Execute(languages.Languages.Single(l => l.Code == "da-DK")));
+
+        app.WaitFor(() => app.Route == "//MyDevice" && app.Database().UserConfigurations.Single().LanguageCode == "da-DK");
+        Assert.Equal("da-DK", app.Device.Main.Invoke(() => CultureInfo.CurrentUICulture.Name));
+        Assert.Equal("12,50", app.Device.Main.Invoke(() => app.Get<ILanguageService>().FormatCurrency(12.5, null!)));
+    }
+}
