@@ -8,9 +8,9 @@ namespace AccessControl.Tests;
 /// <summary>Scanning, its feedback and the order pages.</summary>
 public class ScanTests
 {
-    private static void WaitForFeedback(RunningApp app, string text)
+    private static void WaitForFeedback(RunningApp app, params string[] texts)
     {
-        app.WaitFor(() => app.Device.CurrentPage is ScanFeedbackPageModal && app.Screen().Contains(text));
+        app.WaitFor(() => app.Device.CurrentPage is ScanFeedbackPageModal && texts.All(app.Screen().Contains));
     }
 
     /// <summary>Scans, then waits until the feedback page has been shown and dismissed.</summary>
@@ -29,8 +29,7 @@ public class ScanTests
 
         app.Device.Scan("7000001");
 
-        WaitForFeedback(app, "Winter Concert");
-        Assert.Contains("Lee", app.Screen());
+        WaitForFeedback(app, "Winter Concert", "Lee");
         app.WaitFor(() => app.Device.CurrentPage is not ScanFeedbackPageModal, 10);
         Assert.Equal("//Scan/Scanning", app.Route);
         Assert.Contains(Tone.PropAck, ToneGenerator.Played);
@@ -141,5 +140,18 @@ public class ScanTests
         app.WaitFor(() => app.Route.EndsWith("/BarcodeScanHistory"));
         var barcodeHistory = app.ViewModel<BarcodeScanHistoryViewModel>();
         app.WaitFor(() => barcodeHistory.BarcodeScanHistoryItems.Count == 1 && barcodeHistory.BaseMaxScans == 1);
+    }
+
+    [Fact]
+    public void ResetTheHardwareScannerFromTheSettingsPanelThenScan()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        var settings = app.ViewModel<ScanningHubViewModel>().ScanSettings;
+
+        app.Device.Do(() => settings.ResetExternalScannerCommand.Execute(null));
+        app.Device.Do(() => settings.RestartExternalScannerCommand.Execute(null));
+
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
+        Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
     }
 }

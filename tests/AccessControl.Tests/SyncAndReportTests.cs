@@ -40,4 +40,19 @@ public class SyncAndReportTests
         app.Device.Do(() => report.SwitchToAllCommand.Execute(null));
         app.WaitFor(() => report.Stats.ValidatedTickets == 2);
     }
+
+    [Fact]
+    public void SyncHistoryListsTheSyncs()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        var settings = app.ViewModel<ScanningHubViewModel>().ScanSettings;
+        app.Device.Do(() => settings.SyncSettings.SyncCommand.Execute(null));
+        app.WaitFor(() => app.Database().Syncs.Any());
+
+        app.Device.Do(() => settings.ShowSyncHistoryCommand.Execute(null));
+
+        app.WaitFor(() => app.Route.EndsWith("/SyncHistory"));
+        var history = app.ViewModel<SyncHistoryViewModel>();
+        app.WaitFor(() => history.HasData && history.Syncs.Count > 0);
+    }
 }
