@@ -43,8 +43,16 @@ public class DeviceSettingsTests
         var languages = app.ViewModel<LanguageSelectorViewModel>();
         app.Device.Do(() => languages.SelectLanguageCommand.Execute(languages.Languages.Single(l => l.Code == "da-DK")));
 
-        app.WaitFor(() => app.Route == "//MyDevice" && app.Database().UserConfigurations.Single().LanguageCode == "da-DK");
-        Assert.Equal("da-DK", app.Device.Main.Invoke(() => CultureInfo.CurrentUICulture.Name));
-        Assert.Equal("12,50", app.Device.Main.Invoke(() => app.Get<ILanguageService>().FormatCurrency(12.5, null!)));
+        try
+        {
+            app.WaitFor(() => app.Route == "//MyDevice" && app.Database().UserConfigurations.Single().LanguageCode == "da-DK");
+            Assert.Equal("da-DK", app.Device.Main.Invoke(() => CultureInfo.CurrentUICulture.Name));
+            Assert.Equal("12,50", app.Device.Main.Invoke(() => app.Get<ILanguageService>().FormatCurrency(12.5, null!)));
+        }
+        finally
+        {
+            // The culture is the process's; the other tests run in English.
+            app.Get<ILanguageService>().SetLocale("en-GB");
+        }
     }
 }

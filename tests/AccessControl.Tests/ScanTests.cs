@@ -154,4 +154,24 @@ public class ScanTests
         ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
         Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
     }
+
+    [Fact]
+    public void CameraFrameOfACode128LabelDecodes()
+    {
+        var matrix = new ZXing.OneD.Code128Writer().encode("X700001", ZXing.BarcodeFormat.CODE_128, 640, 480);
+        var luminance = new byte[640 * 480 * 3 / 2];
+        for (var y = 0; y < 480; y++)
+        {
+            for (var x = 0; x < 640; x++)
+            {
+                luminance[y * 640 + x] = matrix[x, y] ? (byte)0 : (byte)255;
+            }
+        }
+
+        var reader = new DorvoTia.Maui.Barcode.ZXingBarcodeReader { Options = new() { AutoRotate = true, Multiple = false } };
+
+        var results = reader.Decode(new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) });
+
+        Assert.Equal("X700001", results!.Single()!.Value);
+    }
 }

@@ -11,13 +11,14 @@ public class SyncAndReportTests
     public void SyncNowSendsTheDevicesScansAndMergesOtherDevicesScans()
     {
         using var app = Steps.Downloaded("Winter Concert");
-        app.Device.Do(() => app.ViewModel<ScanningHubViewModel>().ProcessScanCommand.Execute("7000001"));
+        var hub = app.ViewModel<ScanningHubViewModel>();
+        app.Device.Do(() => hub.ProcessScanCommand.Execute("7000001"));
         app.WaitFor(() => app.Database().Scans.Any(s => s.BarcodeMatched == "7000001"));
         var gate = app.Store.Event(7)!;
         var otherScan = new ScanDto { Id = 900, Barcode = "7000003", ShowCode = 7, DeviceId = 98, DeviceDisplay = "Gate 3", RecordedDate = DateTime.Now, ScanResultType = "success", ScanType = "pass_in", UserId = 7 };
         app.Store.Change(() => gate.Scans.Add(otherScan), otherScan);
 
-        var sync = app.ViewModel<ScanningHubViewModel>().ScanSettings.SyncSettings;
+        var sync = hub.ScanSettings.SyncSettings;
         app.Device.Do(() => sync.SyncCommand.Execute(null));
 
         app.WaitFor(() => app.Database().Scans.Any(s => s.BarcodeMatched == "7000003" && s.DeviceId == 98));
