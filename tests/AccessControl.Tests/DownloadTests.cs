@@ -31,7 +31,7 @@ public class DownloadTests
 
         app.WaitFor(() => app.Route == "//DownloadItemSelection");
         var selection = app.ViewModel<DownloadItemSelectionViewModel>();
-        Assert.Equal("New Year Gala", selection.Items.OfType<EventSelectionItemViewModel>().Single().EventName);
+        app.WaitFor(() => selection.Items.OfType<EventSelectionItemViewModel>().Select(e => e.EventName).SequenceEqual(["New Year Gala"]));
     }
 
     [Fact]
