@@ -131,7 +131,8 @@ public static class Steps
         }
 
         app.Device.Tap("Add");
-        app.WaitFor(() => app.Route == "//DownloadItemSelection");
+        app.WaitFor(() => app.Route == "//DownloadItemSelection"
+            && app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.DownloadItemSelectionViewModel>().Items.Count == names.Length);
     }
 
     /// <summary>Downloads the selection and starts scanning.</summary>
