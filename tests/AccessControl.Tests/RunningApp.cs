@@ -132,7 +132,7 @@ public static class Steps
 
         app.Device.Tap("Add");
         app.WaitFor(() => app.Route == "//DownloadItemSelection"
-            && app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.DownloadItemSelectionViewModel>().Items.Count == names.Length);
+            && app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.DownloadItemSelectionViewModel>().Items.OfType<AccessControl.ViewModels.DownloadItemSelection.ListItems.EventSelectionItemViewModel>().Count() == names.Length);
     }
 
     /// <summary>Downloads the selection and starts scanning.</summary>
