@@ -1,5 +1,6 @@
-// Working replacement of the Mopups package (not served by any registry here): popup pages pushed
-// and popped over MAUI's own modal navigation.
+// Working replacement of the Mopups package (not served by any registry here): popup pages kept on
+// their own stack over the window, outside the shell's navigation, and sent their appearing and
+// disappearing.
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
 
@@ -7,7 +8,7 @@ namespace Mopups.Hosting
 {
     public static class AppHostBuilderExtensions
     {
-        /// <summary>Nothing to set up: popups use the window's modal stack.</summary>
+        /// <summary>Nothing to set up: popups keep their own stack.</summary>
         public static MauiAppBuilder ConfigureMopups(this MauiAppBuilder builder) => builder;
     }
 }
@@ -59,22 +60,17 @@ namespace Mopups.Services
             }
         }
 
-        private static INavigation Navigation => Application.Current?.Windows.FirstOrDefault()?.Page?.Navigation;
-
-        public Task PushAsync(PopupPage page, bool animate = true) => MainThreadInvoke(async () =>
+        public Task PushAsync(PopupPage page, bool animate = true) => MainThreadInvoke(() =>
         {
             lock (_stack)
             {
                 _stack.Add(page);
             }
 
-            if (Navigation is { } navigation)
-            {
-                await navigation.PushModalAsync(page, animate);
-            }
+            page.SendAppearing();
         });
 
-        public Task PopAsync(bool animate = true) => MainThreadInvoke(async () =>
+        public Task PopAsync(bool animate = true) => MainThreadInvoke(() =>
         {
             PopupPage page;
             lock (_stack)
@@ -88,13 +84,9 @@ namespace Mopups.Services
                 _stack.RemoveAt(_stack.Count - 1);
             }
 
-            var navigation = Navigation;
-            if (navigation != null && navigation.ModalStack.LastOrDefault() == page)
-            {
-                await navigation.PopModalAsync(animate);
-            }
+            page.SendDisappearing();
         });
 
-        private static Task MainThreadInvoke(Func<Task> action) => Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(action);
+        private static Task MainThreadInvoke(Action action) => Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(action);
     }
 }

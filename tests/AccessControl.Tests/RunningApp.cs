@@ -95,7 +95,8 @@ public sealed class RunningApp : IDisposable
         {
             if (DateTime.UtcNow > deadline)
             {
-                throw new TimeoutException($"Still at {Route}:{Environment.NewLine}{Screen()}");
+                var errors = Store.Logs.SelectMany(l => l.Logs.Logs).Where(log => log.Contains("[Error]"));
+                throw new TimeoutException($"Still at {Route}:{Environment.NewLine}{Screen()}{string.Join(Environment.NewLine, errors)}");
             }
 
             Thread.Sleep(200);

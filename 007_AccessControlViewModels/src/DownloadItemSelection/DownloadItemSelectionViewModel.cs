@@ -53,6 +53,12 @@ public partial class DownloadItemSelectionViewModel
     private SemaphoreSlim _configScanSemaphore = new(1, 1);
 
     /// <summary>
+    /// A single-slot gate that keeps a new selection and the refresh from storage apart, as both
+    /// use the services' one database context.
+    /// </summary>
+    private readonly SemaphoreSlim _selectionSemaphore = new(1, 1);
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="DownloadItemSelectionViewModel" /> class.
     /// </summary>
     /// <param name="mediator">The mediator.</param>
@@ -111,6 +117,8 @@ public partial class DownloadItemSelectionViewModel
             return;
         }
 
+        using var selectionLock = await this.LockSelectionAsync();
+
         // A new selection replaces the whole previous one, including stored events and area
         // configuration, after their pending scans are synced.
         await ClearAllAsync();
@@ -168,6 +176,7 @@ public partial class DownloadItemSelectionViewModel
             return;
         }
 
+        using var selectionLock = await this.LockSelectionAsync();
         await ClearAllAsync();
 
         this._events.Add(new AreaConfigurationSelectionItemViewModel { Id = areaConfiguration.Id, Name = areaConfiguration.Name});
@@ -406,6 +415,7 @@ public partial class DownloadItemSelectionViewModel
 
     private async Task RefreshEventsAsync(CancellationToken cancellationToken = default)
     {
+        using var selectionLock = await this.LockSelectionAsync();
         // With an area configuration selected, the list is left as it is and only the buttons are
         // recomputed.
         if (this.isAreaConfiguration)
@@ -485,6 +495,12 @@ public partial class DownloadItemSelectionViewModel
 
             await this.RefreshButtonsVisibility();
         }
+    }
+
+    private async Task<IDisposable> LockSelectionAsync()
+    {
+        await this._selectionSemaphore.WaitAsync();
+        return new AccessControl.Core.Providers.DisposeObject(() => this._selectionSemaphore.Release());
     }
 
     private async Task OpenEventDetails(long eventId)
