@@ -1,4 +1,8 @@
 using AccessControl.Maui.UI.Pages.Scan;
+using AccessControl.ViewModels.DownloadItemSelection;
+using AccessControl.ViewModels.DownloadItemSelection.ListItems;
+using AccessControl.ViewModels.EventManagement;
+using AccessControl.ViewModels.Models;
 using AccessControl.ViewModels.Scan;
 using Android.Media;
 using DorvoTia.Scanning.Models;
@@ -66,16 +70,20 @@ public class ScanTests
         Assert.Equal(["0A0B0C0D", "7000001", "7000003"], db.Scans.Where(s => s.DeviceId != 99).Select(s => s.BarcodeMatched).Order());
     }
 
-    [Fact]
-    public void ViewOrderModeOpensTheOrderDetailsOfTheScannedTicket()
+    private static void ChangeToViewOrder(RunningApp app, ScanningHubViewModel hub)
     {
-        using var app = Steps.Downloaded("Winter Concert");
-        var hub = app.ViewModel<ScanningHubViewModel>();
-
         app.Device.Do(() => hub.ChangeScanTypeCommand.Execute(null));
         app.WaitFor(() => app.Route.EndsWith("/ScanModeSelection"));
         app.Device.Do(() => app.ViewModel<ScanModeSelectorViewModel>().FinalizeSelectionCommand.Execute(ScanMode.ViewOrder));
         app.WaitFor(() => app.Route == "//Scan/Scanning" && hub.ScanSettings.ScanConfiguration.ScanMode == ScanMode.ViewOrder);
+    }
+
+    [Fact]
+    public void ViewOrderModeOpensTheOrderDetailsOfTheScannedTicketAndValidatesTheSelectedOnes()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        var hub = app.ViewModel<ScanningHubViewModel>();
+        ChangeToViewOrder(app, hub);
 
         app.Device.Do(() => hub.ProcessScanCommand.Execute("7000001"));
 
@@ -84,6 +92,37 @@ public class ScanTests
         app.WaitFor(() => order.InfiniteScrollViewModel.Items.Count == 3);
         Assert.Equal(["7000001", "7000002", "7000003"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode).Order());
         Assert.Empty(app.Database().Scans.Where(s => s.BarcodeMatched == "7000001"));
+
+        app.Device.Do(() =>
+        {
+            order.InfiniteScrollViewModel.Items.Single(b => b.Barcode == "7000003").ChangeIsSelectedCommand.Execute(null);
+            order.ValidateSelectedTicketsCommand.Execute(null);
+        });
+        app.WaitFor(() => app.Device.Alerts.Count == 1);
+        app.Device.Answer(app.Device.Alerts[0].Accept);
+        app.WaitFor(() => app.Database().Scans.Count(s => s.DeviceId != 99) == 2);
+        Assert.Equal(["7000001:success", "7000003:success"], app.Database().Scans.Where(s => s.DeviceId != 99).Select(s => s.BarcodeMatched + ":" + s.ScanResultType).Order());
+    }
+
+    [Fact]
+    public void ACodeOfSeveralEventsOpensTheOrderSearchWhoseResultOpensItsOrder()
+    {
+        using var app = RunningApp.SignedIn(seed => seed.Events[1].Barcodes.Add(new() { Barcode = "7000001", ShowCode = 8, TicketTypeId = "8-S", OrderId = 5002, MaxScans = 1, IsEnabled = true, IsValid = true }));
+        app.Try(() => { app.AddEvents("Winter Concert", "New Year Gala"); app.DownloadAndStartScanning(); });
+        var hub = app.ViewModel<ScanningHubViewModel>();
+        ChangeToViewOrder(app, hub);
+
+        app.Device.Do(() => hub.ProcessScanCommand.Execute("7000001"));
+
+        app.WaitFor(() => app.Route.EndsWith("/OrderSearch"));
+        var search = app.ViewModel<OrderSearchViewModel>();
+        app.WaitFor(() => search.InfiniteScrollViewModel.Items.Count == 2);
+        app.Device.Do(() => search.GoToOrderDetailsCommand.Execute(search.InfiniteScrollViewModel.Items.Single(b => b.EventId == 8)));
+        app.WaitFor(() => app.Route.EndsWith("/OrderDetails"));
+        var order = app.ViewModel<OrderDetailsViewModel>();
+        app.WaitFor(() => order.InfiniteScrollViewModel.Items.Count == 2);
+        Assert.Equal(["7000001", "8000001"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode).Order());
+        Assert.Equal("New Year Gala", order.ShowName);
     }
 
     [Fact]
@@ -140,6 +179,62 @@ public class ScanTests
         app.WaitFor(() => app.Route.EndsWith("/BarcodeScanHistory"));
         var barcodeHistory = app.ViewModel<BarcodeScanHistoryViewModel>();
         app.WaitFor(() => barcodeHistory.BarcodeScanHistoryItems.Count == 1 && barcodeHistory.BaseMaxScans == 1);
+    }
+
+    [Fact]
+    public void ChooseTheEventsToScanForAndTicketsOfAnotherEventAreRefused()
+    {
+        using var app = Steps.Downloaded("Winter Concert", "New Year Gala");
+        var hub = app.ViewModel<ScanningHubViewModel>();
+
+        app.Device.Do(() => hub.ChangeEventsCommand.Execute(null));
+        app.WaitFor(() => app.Route.EndsWith("/EventSelector"));
+        var selector = app.ViewModel<EventSelectorViewModel>();
+        app.WaitFor(() => selector.Initialized && selector.SelectedEvents.Count == 2);
+        app.Device.Do(() => selector.ItemTappedCommand.Execute(8L));
+        app.Device.Do(() => selector.SaveEventsCommand.Execute(null));
+        app.WaitFor(() => app.Route == "//Scan/Scanning" && hub.ScanSettings.ScanConfiguration is EventScanConfiguration { Events.Count: 1 });
+
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("8000001"));
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
+        using var db = app.Database();
+        Assert.Equal("unknown_barcode", db.Scans.Single(s => s.BarcodeMatched == "8000001").ScanResultType);
+        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+    }
+
+    [Fact]
+    public void ChooseTheAreaAndEntranceAndOnlyItsTicketTypesPass()
+    {
+        using var app = RunningApp.SignedIn();
+        app.Try(() =>
+        {
+            app.Device.Do(() => app.ViewModel<DownloadItemSelectionViewModel>().AddToSelection(new AreaConfigurationListItem { Id = 300, Name = "City Hall doors" }));
+            app.DownloadAndStartScanning();
+        });
+        var hub = app.ViewModel<ScanningHubViewModel>();
+        var area = (AreaScanConfiguration)hub.ScanSettings.ScanConfiguration;
+
+        app.Device.Do(() => hub.ChangeAreaCommand.Execute(null));
+        app.WaitFor(() => app.Route.EndsWith("/AreaSelection"));
+        var areas = app.ViewModel<AreaSelectorViewModel>();
+        app.WaitFor(() => areas.Initialized && areas.Areas?.Count == 1);
+        app.Device.Do(() => areas.SelectAreaCommand.Execute(areas.Areas.Single()));
+        app.WaitFor(() => app.Route == "//Scan/Scanning" && area.AreaName == "Main hall");
+
+        app.Device.Do(() => hub.ChangeEntranceCommand.Execute(null));
+        app.WaitFor(() => app.Route.EndsWith("/EntranceSelection"));
+        var entrances = app.ViewModel<EntranceSelectorViewModel>();
+        app.WaitFor(() => entrances.Initialized && entrances.Entrances?.Count == 2);
+        app.Device.Do(() => entrances.SelectEntranceCommand.Execute(entrances.Entrances.Single(e => e.Name == "VIP door")));
+        app.WaitFor(() => app.Route == "//Scan/Scanning" && area.EntranceName == "VIP door");
+
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("X700001"));
+        using var db = app.Database();
+        Assert.Equal("area_disallowed_price_type", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "X700001").ScanResultType);
+        var configuration = db.UserConfigurations.Single();
+        Assert.Equal((31L, 312L), (configuration.SelectedAreaId ?? 0, configuration.SelectedEntranceId ?? 0));
     }
 
     [Fact]
