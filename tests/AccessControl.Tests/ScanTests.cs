@@ -238,6 +238,33 @@ public class ScanTests
     }
 
     [Fact]
+    public void TicketTypesTakenOffAnEventOnTheDashboardAreRefused()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        app.Device.Navigate("//EventManagement");
+        app.WaitFor(() => app.Route == "//EventManagement");
+        var dashboard = app.ViewModel<EventDashboardViewModel>();
+        app.WaitFor(() => dashboard.Events.Count == 1);
+
+        app.Device.Do(() => dashboard.ChangeTicketTypesCommand.Execute(dashboard.Events[0]));
+        app.WaitFor(() => app.Route.EndsWith("/TicketTypeSelection"));
+        var selector = app.ViewModel<TicketTypeSelectorViewModel>();
+        app.WaitFor(() => selector.TicketTypes.Count == 3 && selector.TicketTypes.All(t => t.IsSelected));
+        app.Device.Do(() => selector.ItemTappedCommand.Execute("7-C"));
+        app.Device.Do(() => selector.FinalizeSelectionCommand.Execute(null));
+        app.WaitFor(() => app.Route == "//EventManagement");
+        app.WaitFor(() => app.ViewModel<EventDashboardViewModel>().Events.FirstOrDefault()?.TicketTypeSummaryText == "2 of 3 ticket types allowed");
+
+        app.Device.Navigate("//Scan/Scanning");
+        app.WaitFor(() => app.Route == "//Scan/Scanning");
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000003"));
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
+        using var db = app.Database();
+        Assert.Equal("device_disallowed_price_type", db.Scans.Single(s => s.BarcodeMatched == "7000003").ScanResultType);
+        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+    }
+
+    [Fact]
     public void ResetTheHardwareScannerFromTheSettingsPanelThenScan()
     {
         using var app = Steps.Downloaded("Winter Concert");

@@ -1,5 +1,6 @@
 using AccessControl.ViewModels.Reports;
 using AccessControl.ViewModels.Scan;
+using AccessControl.ViewModels.MyDevice;
 using DorvoTia.ApiClient.AccessControl;
 
 namespace AccessControl.Tests;
@@ -28,6 +29,26 @@ public class SyncAndReportTests
     }
 
     [Fact]
+    public void BackgroundSyncOnItsTwoTimersMergesScansAndEventChanges()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        var gate = app.Store.Event(7)!;
+        var otherScan = new ScanDto { Id = 901, Barcode = "7000003", ShowCode = 7, DeviceId = 98, DeviceDisplay = "Gate 3", RecordedDate = DateTime.Now, ScanResultType = "success", ScanType = "pass_in", UserId = 7 };
+        app.Store.Change(() => { gate.Scans.Add(otherScan); gate.Info.Name = "Winter Concert (moved)"; }, otherScan);
+
+        // Faster rates set on the device settings page restart the timers when the page is left.
+        app.Device.Navigate("//MyDevice");
+        app.WaitFor(() => app.Route == "//MyDevice");
+        var settings = app.ViewModel<MyDeviceViewModel>();
+        app.WaitFor(() => settings.SelectedRemoteSyncRate > 0);
+        app.Device.Do(() => (settings.SelectedRemoteSyncRate, settings.SelectedEventConfigurationSyncRate) = (1, 1));
+        app.Device.Navigate("//Scan/Scanning");
+
+        app.WaitFor(() => app.Database().Scans.Any(s => s.BarcodeMatched == "7000003" && s.DeviceId == 98));
+        app.WaitFor(() => app.Database().Events.Single().Name == "Winter Concert (moved)");
+    }
+
+    [Fact]
     public void ReportTotalsCountTheValidatedTickets()
     {
         using var app = Steps.Downloaded("Winter Concert");
@@ -40,6 +61,31 @@ public class SyncAndReportTests
 
         app.Device.Do(() => report.SwitchToAllCommand.Execute(null));
         app.WaitFor(() => report.Stats.ValidatedTickets == 2);
+    }
+
+    [Fact]
+    public void ReportsByTicketTypeAndByTimeCountTheScansOfAllDaysOrToday()
+    {
+        using var app = Steps.Downloaded("Winter Concert");
+        app.Device.Do(() => app.ViewModel<ScanningHubViewModel>().ProcessScanCommand.Execute("7000003"));
+        app.WaitFor(() => app.Database().Scans.Any(s => s.BarcodeMatched == "7000003"));
+
+        app.Device.Navigate("//Reports/ReportByTicketType");
+        app.WaitFor(() => app.Route == "//Reports/ReportByTicketType");
+        var byTicketType = app.ViewModel<ReportByTicketTypeViewModel>();
+        app.Device.Do(() => byTicketType.SwitchToAllCommand.Execute(null));
+        app.WaitFor(() => byTicketType.ScansByTicketType.Count == 2);
+        Assert.Equal(1, byTicketType.ScansByTicketType["Adult"]);
+        app.Device.Do(() => byTicketType.SwitchToTodayCommand.Execute(null));
+        app.WaitFor(() => byTicketType.ScansByTicketType.Keys.SequenceEqual(["Child"]));
+
+        app.Device.Navigate("//Reports/ReportByTime");
+        app.WaitFor(() => app.Route == "//Reports/ReportByTime");
+        var byTime = app.ViewModel<ReportByTimeViewModel>();
+        app.Device.Do(() => byTime.SwitchToAllCommand.Execute(null));
+        app.WaitFor(() => byTime.ScansByTime.ContainsKey(new DateTime(2026, 12, 24, 18, 0, 0)) && byTime.ScansByTime.Values.Sum() == 2);
+        app.Device.Do(() => byTime.SwitchToTodayCommand.Execute(null));
+        app.WaitFor(() => byTime.ScansByTime.Count == 1 && byTime.ScansByTime.Single().Key.Date == DateTime.Today);
     }
 
     [Fact]
