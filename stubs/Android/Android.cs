@@ -254,6 +254,16 @@ namespace Android.Content
             }
         }
 
+        /// <summary>The app's process ends: its receivers and the sticky intents go with it.</summary>
+        public static void EndProcess()
+        {
+            lock (Receivers)
+            {
+                Receivers.Clear();
+                StickyIntents.Clear();
+            }
+        }
+
         /// <summary>Keeps the intent for later RegisterReceiver calls, then broadcasts it.</summary>
         public void SendStickyBroadcast(Intent intent)
         {

@@ -270,6 +270,7 @@ public sealed class HostDevice
         Main.Invoke(() => Essentials.Connectivity.Online = false);
         Main.Invoke(() => Services.GetRequiredService<AccessControl.ViewModels.Sync.ISyncScheduler>().Stop(CancellationToken.None)).Wait(TimeSpan.FromSeconds(10));
         Main.Stop();
+        Android.Content.Context.EndProcess();
     }
 
     private void SubscribeToAlerts()

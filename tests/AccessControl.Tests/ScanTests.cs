@@ -116,7 +116,7 @@ public class ScanTests
 
         app.WaitFor(() => app.Route.EndsWith("/OrderSearch"));
         var search = app.ViewModel<OrderSearchViewModel>();
-        app.WaitFor(() => search.InfiniteScrollViewModel.Items.Count == 2);
+        app.WaitFor(() => search.InfiniteScrollViewModel.Items.Count == 2 && app.Screen().Contains("New Year Gala"));
         app.Device.Do(() => search.GoToOrderDetailsCommand.Execute(search.InfiniteScrollViewModel.Items.Single(b => b.EventId == 8)));
         app.WaitFor(() => app.Route.EndsWith("/OrderDetails"));
         var order = app.ViewModel<OrderDetailsViewModel>();
@@ -278,9 +278,25 @@ public class ScanTests
     }
 
     [Fact]
-    public void CameraFrameOfACode128LabelDecodes()
+    public void CameraTurnedOnReadsACode128FrameAndScansIt()
     {
-        var matrix = new ZXing.OneD.Code128Writer().encode("X700001", ZXing.BarcodeFormat.CODE_128, 640, 480);
+        using var app = Steps.Downloaded("Winter Concert");
+        var hub = app.ViewModel<ScanningHubViewModel>();
+        var reader = app.Device.Main.Invoke(() => app.Page<ScanningHubPage>().FindByName<DorvoTia.Maui.Barcode.Controls.BarcodeReaderView>("BarcodeReaderView"));
+        var camera = app.Device.Main.Invoke(() => reader.FindByName<DorvoTia.Maui.Camera.Controls.CameraView>("CameraView"));
+        Assert.False(reader.IsActive);
+
+        app.Device.Do(() => hub.ToggleCameraCommand.Execute(null));
+        app.WaitFor(() => reader.IsActive && camera.IsOn);
+
+        // The camera's handler, as the renderer attaches it, hands the frames of its analysis use case on.
+        var handler = new DorvoTia.Maui.Camera.CameraViewHandler();
+        app.Device.Do(() =>
+        {
+            handler.SetMauiContext(app.Device.Window.Handler!.MauiContext!);
+            camera.Handler = handler;
+        });
+        var matrix = new ZXing.OneD.Code128Writer().encode("7000001", ZXing.BarcodeFormat.CODE_128, 640, 480);
         var luminance = new byte[640 * 480 * 3 / 2];
         for (var y = 0; y < 480; y++)
         {
@@ -290,10 +306,8 @@ public class ScanTests
             }
         }
 
-        var reader = new DorvoTia.Maui.Barcode.ZXingBarcodeReader { Options = new() { AutoRotate = true, Multiple = false } };
-
-        var results = reader.Decode(new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) });
-
-        Assert.Equal("X700001", results!.Single()!.Value);
+        var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
+        ScanAndWaitForFeedback(app, () => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
+        Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
     }
 }
