@@ -1,5 +1,6 @@
 using System.Globalization;
 using AccessControl.Core.Services.Interfaces;
+using AccessControl.Data.Model;
 using AccessControl.ViewModels.MyDevice;
 
 namespace AccessControl.Tests;
@@ -8,7 +9,7 @@ namespace AccessControl.Tests;
 public class DeviceSettingsTests
 {
     [Fact]
-    public void RenameTheDeviceAndChangeTheSyncRateAreKeptAfterLeavingThePage()
+    public void RenameTheDeviceAndChangeTheSyncRateBarcodeLengthAndThemeAreKeptAfterLeavingThePage()
     {
         using var app = Steps.Downloaded("Winter Concert");
         app.Device.Navigate("//MyDevice");
@@ -22,11 +23,21 @@ public class DeviceSettingsTests
             settings.SaveDeviceChangesCommand.Execute(null);
         });
         app.WaitFor(() => app.Store.Devices.Single().Name == "Gate 5");
-        app.Device.Do(() => settings.SelectedRemoteSyncRate = 60);
+        app.Device.Do(() =>
+        {
+            (settings.SelectedRemoteSyncRate, settings.MaxBarcodeCharacters, settings.SelectedApplicationTheme) = (60, 7, ApplicationTheme.Dark);
+            settings.SetApplicationTheme(ApplicationTheme.Dark);
+        });
         app.Device.Navigate("//Scan/Scanning");
 
         app.WaitFor(() => app.Database().UserConfigurations.Single().RemoteSyncRate == 60);
         Assert.Equal("Gate 5", app.Database().Devices.Single().Name);
+        Assert.Equal(ApplicationTheme.Dark, app.Database().UserConfigurations.Single().ApplicationTheme);
+        Assert.Equal(AppTheme.Dark, app.Device.Main.Invoke(() => Application.Current!.UserAppTheme));
+
+        // A longer read is cut to the maximum barcode length before it is scanned.
+        app.Device.Scan("7000001-X");
+        app.WaitFor(() => app.Database().Scans.Any(s => s.BarcodeMatched == "7000001" && s.ScanResultType == "success"));
     }
 
     [Fact]

@@ -145,6 +145,8 @@ public static class Steps
         app.WaitFor(() => download.CanContinue, 60);
         app.Device.Tap("Finished Downloading");
         app.WaitFor(() => app.Route == "//Scan/Scanning");
+        var hub = app.ViewModel<AccessControl.ViewModels.Scan.ScanningHubViewModel>();
+        app.WaitFor(() => hub.Initialized && hub.IsActive);
     }
 
     public static RunningApp Downloaded(params string[] events)
