@@ -25,6 +25,18 @@ public class ScanTests
         app.WaitFor(() => app.Device.Visited.Count(route => route.EndsWith("/ScanFeedback")) > shown && app.Device.CurrentPage is not ScanFeedbackPageModal);
     }
 
+    /// <summary>Scans each code on the hardware scanner in turn and gives the result stored for each.</summary>
+    private static string[] ScanResults(RunningApp app, params string[] codes)
+    {
+        foreach (var code in codes)
+        {
+            ScanAndWaitForFeedback(app, () => app.Device.Scan(code));
+        }
+
+        using var db = app.Database();
+        return codes.Select(code => db.Scans.Single(s => s.BarcodeMatched == code).ScanResultType).ToArray();
+    }
+
     [Fact]
     public void HardwareScanIsValidatedStoredShownAndDismissed()
     {
@@ -195,11 +207,7 @@ public class ScanTests
         app.Device.Do(() => selector.SaveEventsCommand.Execute(null));
         app.WaitFor(() => app.Route == "//Scan/Scanning" && hub.ScanSettings.ScanConfiguration is EventScanConfiguration { Events.Count: 1 });
 
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("8000001"));
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
-        using var db = app.Database();
-        Assert.Equal("unknown_barcode", db.Scans.Single(s => s.BarcodeMatched == "8000001").ScanResultType);
-        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+        Assert.Equal(["unknown_barcode", "success"], ScanResults(app, "8000001", "7000001"));
     }
 
     [Fact]
@@ -228,12 +236,8 @@ public class ScanTests
         app.Device.Do(() => entrances.SelectEntranceCommand.Execute(entrances.Entrances.Single(e => e.Name == "VIP door")));
         app.WaitFor(() => app.Route == "//Scan/Scanning" && area.EntranceName == "VIP door");
 
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("X700001"));
-        using var db = app.Database();
-        Assert.Equal("area_disallowed_price_type", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
-        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "X700001").ScanResultType);
-        var configuration = db.UserConfigurations.Single();
+        Assert.Equal(["area_disallowed_price_type", "success"], ScanResults(app, "7000001", "X700001"));
+        var configuration = app.Database().UserConfigurations.Single();
         Assert.Equal((31L, 312L), (configuration.SelectedAreaId ?? 0, configuration.SelectedEntranceId ?? 0));
     }
 
@@ -257,11 +261,7 @@ public class ScanTests
 
         app.Device.Navigate("//Scan/Scanning");
         app.WaitFor(() => app.Route == "//Scan/Scanning");
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000003"));
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
-        using var db = app.Database();
-        Assert.Equal("device_disallowed_price_type", db.Scans.Single(s => s.BarcodeMatched == "7000003").ScanResultType);
-        Assert.Equal("success", db.Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+        Assert.Equal(["device_disallowed_price_type", "success"], ScanResults(app, "7000003", "7000001"));
     }
 
     [Fact]
@@ -273,8 +273,7 @@ public class ScanTests
         app.Device.Do(() => settings.ResetExternalScannerCommand.Execute(null));
         app.Device.Do(() => settings.RestartExternalScannerCommand.Execute(null));
 
-        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
-        Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+        Assert.Equal(["success"], ScanResults(app, "7000001"));
     }
 
     [Fact]
