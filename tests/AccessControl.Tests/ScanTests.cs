@@ -14,7 +14,14 @@ public class ScanTests
 {
     private static void WaitForFeedback(RunningApp app, params string[] texts)
     {
-        app.WaitFor(() => app.Device.CurrentPage is ScanFeedbackPageModal && texts.All(app.Screen().Contains));
+        // Polled without letting the app settle in between (up to 3 s a time), so the four seconds
+        // the feedback shows are not missed.
+        var deadline = DateTime.UtcNow.AddSeconds(20);
+        while (!(app.Device.CurrentPage is ScanFeedbackPageModal && texts.All(app.Screen().Contains)))
+        {
+            Assert.True(DateTime.UtcNow < deadline, $"No feedback showing {string.Join(", ", texts)}:{Environment.NewLine}{app.Screen()}");
+            Thread.Sleep(100);
+        }
     }
 
     /// <summary>Scans, then waits until the feedback page has been shown and dismissed.</summary>
