@@ -44,6 +44,8 @@ public class DownloadTests
         app.Device.Do(() => selection.AddAreaConfigurationCommand.Execute(null));
         app.WaitFor(() => app.Route.EndsWith("/AreaConfigurationSearch"));
         app.WaitFor(() => app.Device.Tap("City Hall doors"));
+        Assert.Contains("Total:", app.Screen());
+        Assert.DoesNotContain("{0}", app.Screen());
         app.Device.Tap("Add to download");
 
         app.WaitFor(() => app.Route == "//DownloadItemSelection" && selection.Items.OfType<AreaConfigurationSelectionItemViewModel>().Any());

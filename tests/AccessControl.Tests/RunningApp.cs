@@ -143,6 +143,9 @@ public static class Steps
         app.WaitFor(() => app.Route.EndsWith("/EventDownload"));
         var download = app.ViewModel<AccessControl.ViewModels.DownloadItemSelection.EventDownloadViewModel>();
         app.WaitFor(() => download.CanContinue, 60);
+        // Each event shows the tickets it downloaded, and every bar fills once its work is done.
+        var tickets = download.Events.Select(job => app.Store.Seed.Events.Single(e => e.Info.Name == job.Title)).Select(e => $"{e.Barcodes.Count + e.ExternalBarcodes.Count} Tickets");
+        app.WaitFor(() => download.OverallDownload > 0.9999 && download.OverallInstall > 0.9999 && tickets.All(app.Screen().Contains));
         app.Device.Tap("Finished Downloading");
         app.WaitFor(() => app.Route == "//Scan/Scanning");
         var hub = app.ViewModel<AccessControl.ViewModels.Scan.ScanningHubViewModel>();

@@ -102,6 +102,8 @@ public class ScanTests
     {
         using var app = Steps.Downloaded("Winter Concert");
         var hub = app.ViewModel<ScanningHubViewModel>();
+        // The order search opens only with a code to search for: it is no tab of the scanning section.
+        Assert.Equal(["Scanning", "ScanHistory"], app.Device.Main.Invoke(() => ((IShellItemController)app.Device.Shell.CurrentItem).GetItems().Select(tab => tab.CurrentItem.Route).ToList()));
         ChangeToViewOrder(app, hub);
 
         app.Device.Do(() => hub.ProcessScanCommand.Execute("7000001"));
@@ -129,6 +131,8 @@ public class ScanTests
         using var app = RunningApp.SignedIn(seed => seed.Events[1].Barcodes.Add(new() { Barcode = "7000001", ShowCode = 8, TicketTypeId = "8-S", OrderId = 5002, MaxScans = 1, IsEnabled = true, IsValid = true }));
         app.Try(() => { app.AddEvents("Winter Concert", "New Year Gala"); app.DownloadAndStartScanning(); });
         var hub = app.ViewModel<ScanningHubViewModel>();
+        // The order search opens only with a code to search for: it is no tab of the scanning section.
+        Assert.Equal(["Scanning", "ScanHistory"], app.Device.Main.Invoke(() => ((IShellItemController)app.Device.Shell.CurrentItem).GetItems().Select(tab => tab.CurrentItem.Route).ToList()));
         ChangeToViewOrder(app, hub);
 
         app.Device.Do(() => hub.ProcessScanCommand.Execute("7000001"));

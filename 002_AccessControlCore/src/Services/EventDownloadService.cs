@@ -209,8 +209,11 @@ public class EventDownloadService : IEventDownloadService
         await DownloadTotalsAsync(id, downloadSnapshot, cancellationToken);
         progressCallback(downloadSnapshot.StartPercentage);
 
+        // The three fixed steps of the progress provider.
         await DownloadEventInfoAsync(id, downloadSnapshot, cancellationToken);
+        progressCallback(downloadSnapshot.EventMetaDataIncrement);
         await DownloadTicketTypesAsync(id, downloadSnapshot, cancellationToken);
+        progressCallback(downloadSnapshot.EventMetaDataIncrement);
         await DownloadBarcodeResetOptionsAsync(id, downloadSnapshot, cancellationToken);
         progressCallback(downloadSnapshot.EventMetaDataIncrement);
 
@@ -222,22 +225,16 @@ public class EventDownloadService : IEventDownloadService
     }
 
     /// <summary>
-    /// A retry downloads every page again. Failures are logged and returned, not thrown.
+    /// A retry downloads every page again. The scans' increments are their share of the event's
+    /// whole download, as DownloadEventAsync counts it. Failures are logged and returned, not thrown.
     /// </summary>
     public async Task<Result<DownloadedEventDto>> DownloadScansAsync(long eventId, long? areaConfigurationId, bool retry, Action<double> progressCallback, CancellationToken cancellationToken = default)
     {
         try
         {
             var id = (int)eventId;
-            var totalScans = await _accessControlApiClient.GetEventScanCountAsync(id, cancellationToken);
-            var downloadSnapshot = new DownloadSnapshot
-            {
-                DownloadedEvent = new DownloadedEventDto(),
-                Token = cancellationToken,
-                TotalScans = totalScans,
-                ScansPageSize = _progressProvider.DecidePageSize(totalScans),
-            };
-            downloadSnapshot.ScanIncrement = _progressProvider.DecideIncrements(0, 0, 0, totalScans, 1, 1, 1, downloadSnapshot.ScansPageSize).scanIncrement;
+            var downloadSnapshot = new DownloadSnapshot { DownloadedEvent = new DownloadedEventDto(), Token = cancellationToken };
+            await DownloadTotalsAsync(id, downloadSnapshot, cancellationToken);
 
             await DownloadScansAsync(id, (int?)areaConfigurationId, progressCallback, downloadSnapshot, cancellationToken);
             return Result.Ok(downloadSnapshot.DownloadedEvent);

@@ -69,7 +69,7 @@ namespace AccessControl.Resources.DownloadItemSelection {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Total: {0}.
+        ///   Looks up a localized string similar to Total:.
         /// </summary>
         public static string Label_Total {
             get {

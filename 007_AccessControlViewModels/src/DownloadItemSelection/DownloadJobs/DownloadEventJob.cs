@@ -121,6 +121,12 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
                     id = downloadedEvent.EventInfo.Id;
                 }
 
+                NumberOfItems = downloadedEvent.SeeBarcodes.Count + downloadedEvent.ExternalBarcodes.Count;
+                // Seven install steps, each an equal share: event info, ticket types and reset
+                // options take the ticket type share, then orders, both barcode sets and scans.
+                var installShare = 100d / 7;
+                _installIncrements = (0, installShare, installShare, installShare, installShare, installShare);
+
                 // A cancellation here comes after the download but before any install, and it
                 // still triggers the removal.
                 linkedCts.Token.ThrowIfCancellationRequested();
