@@ -6,6 +6,7 @@ using System.Reflection;
 using AccessControl.Maui;
 using Android.Content;
 using Android.Nfc;
+using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls.Internals;
 
 namespace AndroidHost;
@@ -53,6 +54,9 @@ public sealed class HostDevice
     public MainActivity Activity { get; private set; } = null!;
     public List<Exception> Crashes { get; } = [];
 
+    /// <summary>How many of the addresses the app opened the screen has shown.</summary>
+    public int OpenedShown { get; set; }
+
     /// <summary>Every location the shell has shown, oldest first.</summary>
     public List<string> Visited { get; } = [];
 
@@ -88,6 +92,12 @@ public sealed class HostDevice
 
         var app = Services.GetRequiredService<IApplication>();
         var mauiContext = new MauiContext(Services);
+        // The platform's animation manager, driven by the display's frames.
+        typeof(MauiContext).GetMethod("AddSpecific", BindingFlags.Instance | BindingFlags.NonPublic)!.MakeGenericMethod(typeof(IAnimationManager))
+            .Invoke(mauiContext, [new AnimationManager(new FrameTicker(Main))]);
+        var applicationHandler = new WindowHandler();
+        applicationHandler.SetMauiContext(mauiContext);
+        ((Application)app).Handler = applicationHandler;
         Window = (Window)app.CreateWindow(new ActivationState(mauiContext));
         var windowHandler = new WindowHandler();
         windowHandler.SetMauiContext(mauiContext);
@@ -171,7 +181,10 @@ public sealed class HostDevice
         return true;
     }
 
-    /// <summary>Presses the button, list item or menu item showing the text on the page shown.</summary>
+    /// <summary>
+    /// Presses the button, list item, tab or flyout item showing the text on the page shown;
+    /// "TEXT in ROW" presses it in the list row that shows ROW, "TEXT #N" the nth that shows it.
+    /// </summary>
     public bool Tap(string text)
     {
         if (Answer(text))
@@ -182,29 +195,36 @@ public sealed class HostDevice
         var tapped = Main.Invoke(() =>
         {
             var element = Screen.Find(CurrentPage, text);
+            if (element is null && System.Text.RegularExpressions.Regex.Match(text, "^(.+) (?:in (.+)|#([0-9]+))$") is { Success: true } where)
+            {
+                element = where.Groups[2].Success
+                    ? Screen.Find(Screen.Row(CurrentPage, where.Groups[2].Value), where.Groups[1].Value)
+                    : Screen.Find(CurrentPage, where.Groups[1].Value, int.Parse(where.Groups[3].Value));
+            }
+
             switch (element)
             {
                 case Button button when button.IsEnabled:
                     ((IButtonController)button).SendClicked();
                     return true;
-                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap:
+                case { } shown when Screen.TapTarget(shown) is { } target:
                     // Raises Tapped and runs the recognizer's command, as a tap on the screen does.
-                    typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(tap, [view, null]);
+                    typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(target.Tap, [target.View, null]);
                     return true;
                 case { } item when Screen.Collection(item) is { } collection:
                     Screen.Select(collection, item.BindingContext);
                     return true;
             }
 
-            if (Shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items).FirstOrDefault(c => c.Title == text || c.Route == text) is { } content)
+            if (Screen.Tabs(Shell).FirstOrDefault(t => t.Title == text).Content is { } content)
             {
                 _ = Shell.GoToAsync("//" + content.Route);
                 return true;
             }
 
-            if (Shell.Items.Where(m => m.GetType().Name == "MenuShellItem").Select(m => (MenuItem)m.GetType().GetProperty("MenuItem")!.GetValue(m)!).FirstOrDefault(m => m.Text == text) is { } menu)
+            if (Screen.Flyout(Shell).FirstOrDefault(f => f.Title == text).Item is { } flyoutItem)
             {
-                ((IMenuItemController)menu).Activate();
+                ((IShellController)Shell).OnFlyoutItemSelected(flyoutItem);
                 return true;
             }
 
@@ -239,6 +259,79 @@ public sealed class HostDevice
         });
         Main.Settle();
         return typed;
+    }
+
+    /// <summary>Sets the nth switch, check box, date picker or picker shown; a switch or check box without a value flips.</summary>
+    public bool Set(int number, string value)
+    {
+        var set = Main.Invoke(() =>
+        {
+            switch (Screen.Settables(CurrentPage).ElementAtOrDefault(number - 1))
+            {
+                case Switch toggle:
+                    toggle.IsToggled = value == "" ? !toggle.IsToggled : value == "on";
+                    return true;
+                case CheckBox check:
+                    check.IsChecked = value == "" ? !check.IsChecked : value == "on";
+                    return true;
+                case DatePicker date when DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, out var day):
+                    date.Date = day;
+                    return true;
+                case Picker picker when picker.Items.IndexOf(value) is >= 0 and var index:
+                    picker.SelectedIndex = index;
+                    return true;
+                default:
+                    return false;
+            }
+        });
+        Main.Settle();
+        Realize();
+        return set;
+    }
+
+    /// <summary>
+    /// Holds a code to the camera that is on: its handler, attached as the renderer attaches it,
+    /// hands on a frame showing the code, as its analysis use case would.
+    /// </summary>
+    public bool Camera(string code, ZXing.BarcodeFormat format = ZXing.BarcodeFormat.QR_CODE)
+    {
+        var handler = Main.Invoke(() =>
+        {
+            if (Screen.Camera(CurrentPage) is not { } camera)
+            {
+                return null;
+            }
+
+            if (camera.Handler is not DorvoTia.Maui.Camera.CameraViewHandler attached)
+            {
+                attached = new DorvoTia.Maui.Camera.CameraViewHandler();
+                attached.SetMauiContext(Window.Handler!.MauiContext!);
+                camera.Handler = attached;
+            }
+
+            return attached;
+        });
+        if (handler is null)
+        {
+            return false;
+        }
+
+        // A grey frame (YUV 4:2:0) of 640 by 480 showing the code.
+        var matrix = new ZXing.MultiFormatWriter().encode(code, format, 640, 480);
+        var luminance = new byte[640 * 480 * 3 / 2];
+        for (var y = 0; y < 480; y++)
+        {
+            for (var x = 0; x < 640; x++)
+            {
+                luminance[y * 640 + x] = matrix[x, y] ? (byte)0 : (byte)255;
+            }
+        }
+
+        var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
+        Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait();
+        Main.Settle();
+        Realize();
+        return true;
     }
 
     /// <summary>Sends the scanner broadcast of the device's brand, as its scanner would.</summary>
@@ -301,7 +394,30 @@ public sealed class HostDevice
         };
     }
 
-    /// <summary>The window's platform side: it only carries the MAUI context the pages are made in.</summary>
+    /// <summary>The display's frame clock: it fires on the main thread, as Android's choreographer does.</summary>
+    private sealed class FrameTicker(MainLoop main) : ITicker
+    {
+        private readonly IDispatcherTimer _timer = main.CreateTimer();
+
+        public bool IsRunning => _timer.IsRunning;
+        public bool SystemEnabled => true;
+        public int MaxFps { get; set; } = 60;
+        public Action Fire { get; set; } = () => { };
+
+        public void Start()
+        {
+            _timer.Interval = TimeSpan.FromSeconds(1.0 / MaxFps);
+            _timer.Tick -= OnTick;
+            _timer.Tick += OnTick;
+            _timer.Start();
+        }
+
+        public void Stop() => _timer.Stop();
+
+        private void OnTick(object? sender, EventArgs e) => Fire();
+    }
+
+    /// <summary>The application's and window's platform side: it only carries the MAUI context the pages are made in.</summary>
     private sealed class WindowHandler() : Microsoft.Maui.Handlers.ElementHandler<IElement, object>(new PropertyMapper<IElement, WindowHandler>())
     {
         protected override object CreatePlatformElement() => new();

@@ -1,7 +1,9 @@
 // Stand-in for the Android host: the start. It powers a device on, runs the app and reads lines
 // as a device would deliver input:
-//   tap TEXT | type TEXT | scan CODE | nfc HEX | back | wait [SECONDS] | offline | online | quit
-// After each line it prints the page shown: route and title, texts, buttons and alerts.
+//   tap TEXT [in ROW | #N] | type TEXT | set N [VALUE] | scan CODE | camera CODE | nfc HEX | back
+//   | wait [SECONDS] | offline | online | quit
+// After each line it prints the page shown: route and title, flyout and tabs, texts, buttons,
+// entries, settings, charts, alerts and the addresses the app opened.
 // Options: --brand ZEBRA|SUNMI|OTHER  --data DIR  --version 1.0
 using AndroidHost;
 
@@ -27,7 +29,12 @@ while (Console.ReadLine() is { } line)
     {
         case "tap": if (!device.Tap(argument)) Console.WriteLine($"  (nothing shows \"{argument}\")"); break;
         case "type": if (!device.Type(argument)) Console.WriteLine("  (no entry on this page)"); break;
+        case "set":
+            var setting = argument.Split(' ', 2);
+            if (!int.TryParse(setting[0], out var number) || !device.Set(number, setting.ElementAtOrDefault(1) ?? "")) Console.WriteLine($"  (nothing to set as \"{argument}\")");
+            break;
         case "scan": device.Scan(argument); break;
+        case "camera": if (!device.Camera(argument)) Console.WriteLine("  (no camera is on)"); break;
         case "nfc": device.Nfc(argument); break;
         case "back": device.Back(); break;
         case "wait": Thread.Sleep(TimeSpan.FromSeconds(int.TryParse(argument, out var seconds) ? seconds : 2)); device.Realize(); break;

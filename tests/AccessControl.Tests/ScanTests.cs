@@ -299,25 +299,7 @@ public class ScanTests
         app.Device.Do(() => hub.ToggleCameraCommand.Execute(null));
         app.WaitFor(() => reader.IsActive && camera.IsOn);
 
-        // The camera's handler, as the renderer attaches it, hands the frames of its analysis use case on.
-        var handler = new DorvoTia.Maui.Camera.CameraViewHandler();
-        app.Device.Do(() =>
-        {
-            handler.SetMauiContext(app.Device.Window.Handler!.MauiContext!);
-            camera.Handler = handler;
-        });
-        var matrix = new ZXing.OneD.Code128Writer().encode("7000001", ZXing.BarcodeFormat.CODE_128, 640, 480);
-        var luminance = new byte[640 * 480 * 3 / 2];
-        for (var y = 0; y < 480; y++)
-        {
-            for (var x = 0; x < 640; x++)
-            {
-                luminance[y * 640 + x] = matrix[x, y] ? (byte)0 : (byte)255;
-            }
-        }
-
-        var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
-        ScanAndWaitForFeedback(app, () => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
+        ScanAndWaitForFeedback(app, () => Assert.True(app.Device.Camera("7000001", ZXing.BarcodeFormat.CODE_128)));
         Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
     }
 }
