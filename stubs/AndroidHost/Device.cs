@@ -362,6 +362,9 @@ public sealed class HostDevice
     {
         Main.Invoke(() => Essentials.Connectivity.Online = false);
         Main.Invoke(() => Services.GetRequiredService<AccessControl.ViewModels.Sync.ISyncScheduler>().Stop(CancellationToken.None)).Wait(TimeSpan.FromSeconds(10));
+        // Work still under way (a sync's last call, a navigation) ends while this app is the
+        // current one, so it can't reach the app of a device started next.
+        Main.Settle();
         Main.Stop();
         Android.Content.Context.EndProcess();
     }
