@@ -328,9 +328,8 @@ public sealed class HostDevice
         }
 
         var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
-        Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait();
-        Main.Settle();
-        Realize();
+        // Delivered as Scan delivers a broadcast, so the page the code opens is still shown when printed.
+        Do(() => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
         return true;
     }
 

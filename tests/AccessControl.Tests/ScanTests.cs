@@ -113,12 +113,11 @@ public class ScanTests
         app.WaitFor(() => order.InfiniteScrollViewModel.Items.Count == 3);
         Assert.Equal(["7000001", "7000002", "7000003"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode).Order());
         Assert.Empty(app.Database().Scans.Where(s => s.BarcodeMatched == "7000001"));
+        // The page shows the show, the order and its tickets.
+        app.WaitFor(() => new[] { "Winter Concert", "Ms Ann Lee", "LS1 1AA", "5001", "7000001", "7000002", "7000003", "Validate In" }.All(app.Screen().Contains));
 
-        app.Device.Do(() =>
-        {
-            order.InfiniteScrollViewModel.Items.Single(b => b.Barcode == "7000003").ChangeIsSelectedCommand.Execute(null);
-            order.ValidateSelectedTicketsCommand.Execute(null);
-        });
+        Assert.True(app.Device.Tap("7000003"));
+        Assert.True(app.Device.Tap("Validate In"));
         app.WaitFor(() => app.Device.Alerts.Count == 1);
         app.Device.Answer(app.Device.Alerts[0].Accept);
         app.WaitFor(() => app.Database().Scans.Count(s => s.DeviceId != 99) == 2);
@@ -146,6 +145,12 @@ public class ScanTests
         app.WaitFor(() => order.InfiniteScrollViewModel.Items.Count == 2);
         Assert.Equal(["7000001", "8000001"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode).Order());
         Assert.Equal("New Year Gala", order.ShowName);
+
+        // A code read later opens a search of its own.
+        app.Device.Navigate("//Scan/Scanning");
+        app.WaitFor(() => app.Route == "//Scan/Scanning");
+        app.Device.Scan("7000002");
+        app.WaitFor(() => app.Route == "//OrderSearch" && app.Screen().Contains("<7000002>"));
     }
 
     [Fact]
@@ -190,18 +195,21 @@ public class ScanTests
     [Fact]
     public void ScanHistoryListsTheRecentScansAndOneBarcodesHistory()
     {
-        using var app = Steps.Downloaded("Winter Concert");
+        // A ticket of two admissions, scanned twice.
+        using var app = RunningApp.SignedIn(seed => seed.Events[0].Barcodes.Single(b => b.Barcode == "7000001").MaxScans = 2);
+        app.Try(() => { app.AddEvents("Winter Concert"); app.DownloadAndStartScanning(); });
+        ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
         ScanAndWaitForFeedback(app, () => app.Device.Scan("7000001"));
 
         app.Device.Navigate("//Scan/ScanHistory");
-        app.WaitFor(() => app.Route == "//Scan/ScanHistory" && app.Screen().Contains("7000001"));
-        var history = app.ViewModel<ScanHistoryViewModel>();
+        app.WaitFor(() => app.Route == "//Scan/ScanHistory" && app.Screen().Contains("Success (2 of 2)"));
 
-        app.Device.Do(() => history.GoToBarcodeScanHistoryCommand.Execute(("7000001", 7L)));
+        Assert.True(app.Device.Tap("IconClockRotateLeft in 7000001"));
 
         app.WaitFor(() => app.Route.EndsWith("/BarcodeScanHistory"));
         var barcodeHistory = app.ViewModel<BarcodeScanHistoryViewModel>();
-        app.WaitFor(() => barcodeHistory.BarcodeScanHistoryItems.Count == 1 && barcodeHistory.BaseMaxScans == 1);
+        // Each scan counts the scans up to it; the status counts them all.
+        app.WaitFor(() => barcodeHistory.StatusDisplay == "2 of 2" && new[] { "Success (1 of 2)", "Success (2 of 2)" }.All(app.Screen().Contains));
     }
 
     [Fact]

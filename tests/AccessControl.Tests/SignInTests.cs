@@ -52,6 +52,8 @@ public class SignInTests
 
         app.Device.Do(() => app.ViewModel<LoginViewModel>().SystemStatusCommand.Execute(null));
         app.WaitFor(() => app.Route == "//SystemStatus");
+        // Reached before sign-in, so it offers no flyout, as the login page does not.
+        Assert.DoesNotContain("FLYOUT:", app.Screen());
         var status = app.ViewModel<SystemStatusViewModel>();
         app.WaitFor(() => status.InternetConnection && status.PingTime != null);
         Assert.Equal(80, status.Battery.ChargeLevel);

@@ -286,8 +286,8 @@ namespace AccessControl.Core.Services
         }
 
         /// <summary>
-        /// Only scans recorded at or after atTimeOf are counted. For a history row this counts that
-        /// scan and any later ones.
+        /// Only scans recorded at or before atTimeOf are counted. For a history row this counts that
+        /// scan and any earlier ones.
         /// </summary>
         public async Task<(int BaseMaxScans, int CurrentAttendance, int MaximumScansAllowed, DorvoTia.Scanning.Models.Abstractions.IResetOption ResetOptionApplied)> CalculateMaxScansAsync(
             string barcode,
@@ -298,7 +298,7 @@ namespace AccessControl.Core.Services
         {
             var barcodeItem = await _barcodeService.GetBarcodeAsync(barcode, eventId, cancellationToken);
             var allScans = (await _scanningStateProvider.GetScansAsync(barcode, eventId, areaId, cancellationToken))
-                .Where(x => x.RecordedDate >= atTimeOf)
+                .Where(x => x.RecordedDate <= atTimeOf)
                 .ToList();
 
             var scanState = await _scanValidator.GetStateAsync(barcodeItem, allScans, eventId, cancellationToken);

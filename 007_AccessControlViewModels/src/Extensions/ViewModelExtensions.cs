@@ -57,7 +57,7 @@ public static class ViewModelExtensions
         serviceCollection.AddScoped<BarcodeScanHistoryViewModel>();
         serviceCollection.AddScoped<OrderDetailsViewModel>();
         serviceCollection.AddScoped<OrderDetailsViewModel>();
-        serviceCollection.AddScoped<OrderSearchViewModel>();
+        serviceCollection.AddTransient<OrderSearchViewModel>();
         serviceCollection.AddScoped<TicketTypeSelectorViewModel>();
         serviceCollection.AddScoped<SyncHistoryViewModel>();        
         #endregion
