@@ -366,6 +366,8 @@ public sealed class HostDevice
         Main.Settle();
         Main.Stop();
         Android.Content.Context.EndProcess();
+        // Its log sink ends with the process, so no late batch reaches the server of a device started next.
+        Serilog.Log.CloseAndFlush();
     }
 
     private void SubscribeToAlerts()
