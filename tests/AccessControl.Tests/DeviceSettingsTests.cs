@@ -30,9 +30,7 @@ public class DeviceSettingsTests
         });
         app.Device.Navigate("//Scan/Scanning");
 
-        app.WaitFor(() => app.Database().UserConfigurations.Single().RemoteSyncRate == 60);
-        Assert.Equal("Gate 5", app.Database().Devices.Single().Name);
-        Assert.Equal(ApplicationTheme.Dark, app.Database().UserConfigurations.Single().ApplicationTheme);
+        app.WaitFor(() => app.Database().UserConfigurations.Single() is { RemoteSyncRate: 60, ApplicationTheme: ApplicationTheme.Dark } && app.Database().Devices.Single().Name == "Gate 5");
         Assert.Equal(AppTheme.Dark, app.Device.Main.Invoke(() => Application.Current!.UserAppTheme));
 
         // A longer read is cut to the maximum barcode length before it is scanned.

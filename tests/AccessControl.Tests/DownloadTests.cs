@@ -62,10 +62,10 @@ public class DownloadTests
 
         app.WaitFor(() => app.Route.EndsWith("/EventDownload"));
         var download = app.ViewModel<EventDownloadViewModel>();
-        Assert.Equal("Winter Concert", download.Events.Single().Title);
+        // The page fills its list and the settings are stored while it opens.
+        app.WaitFor(() => download.Events.Count == 1 && download.Events[0].Title == "Winter Concert");
         app.WaitFor(() => app.Store.Devices.Single().Name == "North door scanner");
-        using var db = app.Database();
-        Assert.Equal(2, db.UserConfigurations.Single().RemoteSyncRate);
+        app.WaitFor(() => app.Database().UserConfigurations.Single().RemoteSyncRate == 2);
     }
 
     [Fact]

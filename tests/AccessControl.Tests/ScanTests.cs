@@ -12,16 +12,19 @@ namespace AccessControl.Tests;
 /// <summary>Scanning, its feedback and the order pages.</summary>
 public class ScanTests
 {
-    private static void WaitForFeedback(RunningApp app, params string[] texts)
+    private static void WaitForFeedback(RunningApp app, Action scan, params string[] texts)
     {
-        // Polled without letting the app settle in between (up to 3 s a time), so the four seconds
-        // the feedback shows are not missed.
+        // Polled from the moment the scan is sent, without letting the app settle in between (the
+        // scan itself settles it for up to 6 s), so the four seconds the feedback shows are not missed.
+        var scanning = Task.Run(scan);
         var deadline = DateTime.UtcNow.AddSeconds(20);
         while (!(app.Device.CurrentPage is ScanFeedbackPageModal && texts.All(app.Screen().Contains)))
         {
             Assert.True(DateTime.UtcNow < deadline, $"No feedback showing {string.Join(", ", texts)}:{Environment.NewLine}{app.Screen()}");
             Thread.Sleep(100);
         }
+
+        scanning.Wait();
     }
 
     /// <summary>Scans, then waits until the feedback page has been shown and dismissed.</summary>
@@ -50,11 +53,8 @@ public class ScanTests
         using var app = Steps.Downloaded("Winter Concert");
         ToneGenerator.Played.Clear();
 
-        app.Device.Scan("7000001");
-
-        WaitForFeedback(app, "Winter Concert", "Lee");
-        app.WaitFor(() => app.Device.CurrentPage is not ScanFeedbackPageModal, 10);
-        Assert.Equal("//Scan/Scanning", app.Route);
+        WaitForFeedback(app, () => app.Device.Scan("7000001"), "Winter Concert", "Lee");
+        app.WaitFor(() => app.Device.CurrentPage is not ScanFeedbackPageModal && app.Route == "//Scan/Scanning", 10);
         Assert.Contains(Tone.PropAck, ToneGenerator.Played);
         using (var db = app.Database())
         {
