@@ -147,6 +147,30 @@ public sealed class HostDevice
         Main.Settle();
     }
 
+    /// <summary>
+    /// Delivers an input the app may answer with a page shown for a few seconds (a scan's result):
+    /// once a page has opened, it settles only while that page fills in, so it is printed while shown.
+    /// </summary>
+    private void Deliver(Action action)
+    {
+        int shown;
+        lock (Visited) shown = Visited.Count;
+        bool Opened() { lock (Visited) return Visited.Count > shown; }
+
+        Report(action);
+        Main.Settle(until: Opened);
+        if (!Opened())
+        {
+            Report(RealizeContent);
+            Main.Settle(until: Opened);
+        }
+
+        if (Opened())
+        {
+            Main.Settle(TimeSpan.FromMilliseconds(100));
+        }
+    }
+
     /// <summary>Runs on the main thread; an exception is reported as the platform reports an unhandled one.</summary>
     private void Report(Action action)
     {
@@ -329,7 +353,7 @@ public sealed class HostDevice
 
         var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
         // Delivered as Scan delivers a broadcast, so the page the code opens is still shown when printed.
-        Do(() => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
+        Deliver(() => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
         return true;
     }
 
@@ -344,14 +368,14 @@ public sealed class HostDevice
                 .PutExtra("com.motorolasolutions.emdk.datawedge.label_type", "LABEL-TYPE-CODE128")
                 .PutExtra("com.motorolasolutions.emdk.datawedge.data_string", code),
         };
-        Do(() => Android.App.Application.Context.SendBroadcast(intent));
+        Deliver(() => Android.App.Application.Context.SendBroadcast(intent));
     }
 
     /// <summary>Holds an NFC tag with the given id (hex) to the device.</summary>
     public void Nfc(string hex)
     {
         var intent = new Intent(NfcAdapter.ActionTagDiscovered).PutExtra(NfcAdapter.ExtraTag, new Tag(Convert.FromHexString(hex)));
-        Do(() => Activity.PerformNewIntent(intent));
+        Deliver(() => Activity.PerformNewIntent(intent));
     }
 
     public void Back() => Do(Activity.OnBackPressed);

@@ -76,15 +76,15 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
 
     public void Invoke(Action action) => Invoke(() => { action(); return true; });
 
-    /// <summary>Waits until the work posted so far, and what it posted in turn, has run.</summary>
-    public void Settle(TimeSpan? quiet = null)
+    /// <summary>Waits until the work posted so far, and what it posted in turn, has run, or until the condition holds.</summary>
+    public void Settle(TimeSpan? quiet = null, Func<bool>? until = null)
     {
         var wait = quiet ?? TimeSpan.FromMilliseconds(300);
         // Quiet means nothing was posted over three checks in a row; work on other threads (a
         // network call, say) posts its result back here when it ends.
         var deadline = DateTime.UtcNow.AddSeconds(3);
         var quietChecks = 0;
-        while (quietChecks < 3 && DateTime.UtcNow < deadline)
+        while (quietChecks < 3 && DateTime.UtcNow < deadline && until?.Invoke() != true)
         {
             var posted = Interlocked.Read(ref _posted);
             Thread.Sleep(wait);

@@ -14,8 +14,8 @@ public class ScanTests
 {
     private static void WaitForFeedback(RunningApp app, Action scan, params string[] texts)
     {
-        // Polled from the moment the scan is sent, without letting the app settle in between (the
-        // scan itself settles it for up to 6 s), so the four seconds the feedback shows are not missed.
+        // Polled from the moment the scan is sent, while the scan itself lets the app settle, so the
+        // four seconds the feedback shows are not missed.
         var scanning = Task.Run(scan);
         var deadline = DateTime.UtcNow.AddSeconds(20);
         while (!(app.Device.CurrentPage is ScanFeedbackPageModal && texts.All(app.Screen().Contains)))
