@@ -159,12 +159,8 @@ public sealed class HostDevice
 
         Report(action);
         Main.Settle(until: Opened);
-        if (!Opened())
-        {
-            Report(RealizeContent);
-            Main.Settle(until: Opened);
-        }
-
+        Report(RealizeContent);
+        Main.Settle(until: Opened);
         if (Opened())
         {
             Main.Settle(TimeSpan.FromMilliseconds(100));
