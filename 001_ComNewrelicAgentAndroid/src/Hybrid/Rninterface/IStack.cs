@@ -18,6 +18,7 @@ namespace Com.Newrelic.Agent.Android.Hybrid.Rninterface {
 			[Register ("isThrowingThread", "()Z", "GetIsThrowingThreadHandler:Com.Newrelic.Agent.Android.Hybrid.Rninterface.IStackInvoker, NewRelic.MAUI.Android.Binding")] get;
 		}
 
+		[Register ("getStackFrames", "()[Lcom/newrelic/agent/android/hybrid/rninterface/IStackFrame;", "GetGetStackFramesHandler:Com.Newrelic.Agent.Android.Hybrid.Rninterface.IStackInvoker, NewRelic.MAUI.Android.Binding")]
 		public global::Com.Newrelic.Agent.Android.Hybrid.Rninterface.IStackFrame []? GetStackFrames ();
 	}
 
