@@ -134,6 +134,7 @@ namespace AccessControl.Core.Services
                 .Where(x => x.EntranceId == entranceId)
                 .Select(s => s.Event)
                 .Distinct()
+                .Include(e => e.TicketTypes)
                 .ToListAsync(cancellationToken);
         }
     }
