@@ -143,7 +143,14 @@ public class DeviceRegistrationService(
                     {
                         // Sends the saved row's values, so the server receives the kept device
                         // number alongside the new name; a failed save sends nulls.
-                        await _deviceService.UpdateDeviceInfoOnServer(userConfiguration.AssignedDeviceId, savedDeviceResult.Value?.Name, savedDeviceResult.Value?.DorvoTiaDeviceNo, cancellationToken);
+                        var updateResult = await _deviceService.UpdateDeviceInfoOnServer(userConfiguration.AssignedDeviceId, savedDeviceResult.Value?.Name, savedDeviceResult.Value?.DorvoTiaDeviceNo, cancellationToken);
+
+                        if (updateResult.IsFailed)
+                        {
+                            _logger.LogError("Failed to update device info on server for user with id {userId}", user.Id);
+
+                            return Result.Fail(Error.Device_FailedToSavePushSettings);
+                        }
                     }
                 }
             }
