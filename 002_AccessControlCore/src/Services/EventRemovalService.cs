@@ -56,7 +56,7 @@ public class EventRemovalService : IEventRemovalService
 						// Tracked entries are dropped so the shared context holds nothing stale
 						// once the rollback has put the rows back.
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 					return Result.Ok().WithReason(new CancelledReason());
 				}
@@ -68,7 +68,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -80,7 +80,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 					return Result.Ok().WithReason(new CancelledReason());
 				}
@@ -91,7 +91,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 					return Result.Ok().WithReason(new CancelledReason());
 				}
@@ -102,7 +102,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 					return Result.Ok().WithReason(new CancelledReason());
 				}
@@ -169,7 +169,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -181,7 +181,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -194,7 +194,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -273,7 +273,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -286,7 +286,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -298,7 +298,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
@@ -310,7 +310,7 @@ public class EventRemovalService : IEventRemovalService
 					if (tran != null)
 					{
 						appDbContext.ChangeTracker.Clear();
-						await tran.RollbackAsync(cancellationToken);
+						await tran.RollbackAsync(CancellationToken.None);
 					}
 
 					return Result.Ok().WithReason(new CancelledReason());
