@@ -99,15 +99,17 @@ public class LanguageService : ILanguageService
             return amount.ToString("0.00");
         }
 
-        // The currency code is matched against language codes, so only culture names such as
-        // "da-DK" give currency formatting, and the symbol comes from that culture.
+        // The currency code is first matched against language codes, so culture names such as
+        // "da-DK" give that culture's currency formatting and symbol.
         var language = GetLanguages().FirstOrDefault(x => x.Code == currencyCode);
 
         if (language == null)
         {
-            // Codes with no match are shown as plain numbers, for example 12.5 as "12.50" in the
-            // current culture's decimal separator.
-            return amount.ToString("0.00");
+            // Other codes are taken as ISO 4217 codes or symbols and shown in the current
+            // culture's currency format, with the symbol of a listed culture using that currency.
+            var format = (NumberFormatInfo)CultureInfo.CurrentCulture.NumberFormat.Clone();
+            format.CurrencySymbol = GetCurrencySymbol(currencyCode);
+            return string.Format(format, "{0:C}", amount);
         }
 
         var culture = CultureInfo.GetCultureInfo(language.Code);
@@ -119,6 +121,24 @@ public class LanguageService : ILanguageService
         // The C format uses the culture's symbol and placement, so 12.5 with "da-DK" gives the
         // Danish krone format.
         return string.Format(culture, "{0:C}", amount);
+    }
+
+    /// <summary>
+    /// Gets the symbol for an ISO 4217 code from the listed cultures, or the given text itself
+    /// </summary>
+    /// <param name="currencyCode">ISO 4217 code or currency symbol</param>
+    private string GetCurrencySymbol(string currencyCode)
+    {
+        foreach (var language in GetLanguages())
+        {
+            var region = new RegionInfo(language.Code);
+            if (string.Equals(region.ISOCurrencySymbol, currencyCode, StringComparison.OrdinalIgnoreCase))
+            {
+                return region.CurrencySymbol;
+            }
+        }
+
+        return currencyCode;
     }
 
     /// <summary>
