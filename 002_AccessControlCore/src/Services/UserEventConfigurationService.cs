@@ -116,11 +116,20 @@ public class UserEventConfigurationService : IUserEventConfigurationService
         {
             AppDbContext dbContext = _dbContextProvider.GetOrCreateDbContext();
 
-            // Id 0 marks a new entity to insert. Otherwise the entity is assumed tracked by the
-            // shared context, so it is saved without Add or Update. An untracked entity with an Id
-            // would save no changes.
+            // Id 0 marks a new entity to insert. A tracked entity is saved without Add or Update.
+            // An untracked entity with an Id has its values applied to the tracked instance with
+            // the same key, or is attached as modified.
             if (userEventConfiguration.Id == 0)
                 dbContext.UserEventConfigurations.Add(userEventConfiguration);
+            else if (dbContext.Entry(userEventConfiguration).State == EntityState.Detached)
+            {
+                UserEventConfiguration? trackedConfiguration = dbContext.UserEventConfigurations.Local
+                    .FirstOrDefault(w => w.Id == userEventConfiguration.Id);
+                if (trackedConfiguration is null)
+                    dbContext.UserEventConfigurations.Update(userEventConfiguration);
+                else
+                    dbContext.Entry(trackedConfiguration).CurrentValues.SetValues(userEventConfiguration);
+            }
 
             await dbContext.SaveChangesAsync(cancellationToken);
 
