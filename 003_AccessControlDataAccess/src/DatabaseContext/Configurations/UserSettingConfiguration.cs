@@ -41,14 +41,13 @@ namespace AccessControl.Data.Access.DatabaseContext.Configurations
 
             partnerSitesProperty.HasConversion(converter);
 
-            // Two lists count as equal only when both are null, or both have the same length and
-            // the same site identifiers in the same order; other site fields are not compared. The
-            // snapshot is an immutable copy, so changes made later to the live list cannot alter
-            // it.
+            // Two lists count as equal only when both are null, or both serialize to the same JSON,
+            // so every site field is compared in order. The snapshot is an immutable deep copy, so
+            // changes made later to the live list or its sites cannot alter it.
             var comparer = new ValueComparer<IReadOnlyList<PartnerSite>>(
-                (a, b) => a == null ? b == null : b != null && a.Count == b.Count && a.Zip(b).All(pair => pair.First.Id == pair.Second.Id),
-                l => l.Aggregate(0, (aggregate, item) => HashCode.Combine(aggregate, item.GetHashCode())),
-                l => l.ToImmutableArray()
+                (a, b) => a == null ? b == null : b != null && JsonSerializer.Serialize(a, (JsonSerializerOptions)null) == JsonSerializer.Serialize(b, (JsonSerializerOptions)null),
+                l => JsonSerializer.Serialize(l, (JsonSerializerOptions)null).GetHashCode(),
+                l => JsonSerializer.Deserialize<List<PartnerSite>>(JsonSerializer.Serialize(l, (JsonSerializerOptions)null), (JsonSerializerOptions)null).ToImmutableArray()
             );
 
             // Set on the property metadata after the conversion, so change tracking uses this
