@@ -45,7 +45,12 @@ namespace AccessControl.Maui.Infrastructure
         {
             var connectivityManager = (Android.Net.ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
 
-            foreach (var linkAddress in connectivityManager.GetLinkProperties(connectivityManager.ActiveNetwork).LinkAddresses)
+            var activeNetwork = connectivityManager.ActiveNetwork;
+            var linkProperties = activeNetwork is null ? null : connectivityManager.GetLinkProperties(activeNetwork);
+            if (linkProperties is null)
+                return null;
+
+            foreach (var linkAddress in linkProperties.LinkAddresses)
             {
                 var address = linkAddress.Address;
                 if (address is Java.Net.Inet4Address && !address.IsLoopbackAddress && address.IsSiteLocalAddress)
@@ -65,7 +70,7 @@ namespace AccessControl.Maui.Infrastructure
         {
             var connectivityManager = (Android.Net.ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
 
-            return connectivityManager.GetLinkProperties(connectivityManager.ActiveNetwork).LinkAddresses
+            return connectivityManager.GetLinkProperties(connectivityManager.ActiveNetwork)?.LinkAddresses
                 .Select(l => l.Address)
                 .FirstOrDefault(a => a is Java.Net.Inet4Address && !a.IsLoopbackAddress && !a.IsSiteLocalAddress)?.HostAddress;
         }
