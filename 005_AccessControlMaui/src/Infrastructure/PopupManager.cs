@@ -63,7 +63,7 @@ public class PopupManager : IPopupManager
 			{
 				if (_loadingCount == 0 && _loading == LoadingState.Loaded)
 				{
-					Task.Run(async () => await MopupService.Instance.PopAsync(false).ConfigureAwait(false)).ConfigureAwait(false).GetAwaiter().GetResult();
+					_ = Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(() => MopupService.Instance.PopAsync(false));
 					_loading = LoadingState.Hidden;
 				}
 			}
