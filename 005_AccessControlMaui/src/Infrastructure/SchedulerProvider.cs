@@ -16,8 +16,18 @@ internal class SchedulerProvider : ISchedulerProvider
 		timer.OnTick += async (o, e) =>
 		{
 			timer.Pause();
-			await onTick();
-			timer.Start();
+			try
+			{
+				await onTick();
+			}
+			catch (Exception ex)
+			{
+				System.Diagnostics.Debug.WriteLine(ex);
+			}
+			finally
+			{
+				timer.Start();
+			}
 		};
 		timer.Start();
 		return timer;
@@ -25,9 +35,12 @@ internal class SchedulerProvider : ISchedulerProvider
 
 	public IObservable<T> ObserveOnMainThread<T>(IObservable<T> observable)
 	{
-		// Blocks until the dispatcher's synchronization context is available, so items from the
+		// Off the main thread, blocks until the dispatcher's synchronization context is available, so items from the
 		// returned observable are delivered on the main thread.
-		var syncContext = Microsoft.Maui.Controls.Application.Current.Dispatcher.GetSynchronizationContextAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+		var dispatcher = Microsoft.Maui.Controls.Application.Current.Dispatcher;
+		var syncContext = !dispatcher.IsDispatchRequired && System.Threading.SynchronizationContext.Current != null
+			? System.Threading.SynchronizationContext.Current
+			: dispatcher.GetSynchronizationContextAsync().ConfigureAwait(false).GetAwaiter().GetResult();
 		return observable.ObserveOn(syncContext);
 	}
 
