@@ -26,9 +26,9 @@ namespace AccessControl.Maui.UI.Converters
         /// </returns>
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Key is fixed and the bound value is passed as a format argument. There is no null
-            // check here, unlike the base class.
-            return _translatorService.GetTranslation(Key, Section, value.ToString());
+            // Key is fixed and the bound value is passed as a format argument. A null value
+            // is passed as an empty string.
+            return _translatorService.GetTranslation(Key, Section, value?.ToString() ?? string.Empty);
         }
     }
 }
