@@ -77,22 +77,23 @@ namespace AccessControl.Maui.UI.Lifecycle
             // Each appearance gets its own source, so cancelling one navigation does not affect a
             // later appearance.
             _initCancellationTokenSource = new CancellationTokenSource();
+            CancellationToken token = _initCancellationTokenSource.Token;
 
             // The task is discarded. Exceptions from InitializeAsync or Activate are not observed
             // here.
             _ = Task.Run(async () =>
             {
-                // The source is read through the field when the task runs, not captured into a
-                // local variable.
-                await _pageViewModel.InitializeAsync(args, _initCancellationTokenSource.Token);
+                // The token is captured into a local variable before the task starts, so the
+                // field may be cleared while the task runs.
+                await _pageViewModel.InitializeAsync(args, token);
 
                 // Activate is skipped when cancellation was requested while the view model was
                 // initialising.
-                if (!_initCancellationTokenSource.IsCancellationRequested)
+                if (!token.IsCancellationRequested)
                 {
                     _pageViewModel.Activate();
                 }
-            }, _initCancellationTokenSource.Token);
+            }, token);
         }
 
         /// <summary>
