@@ -32,12 +32,12 @@ public partial class SystemStatusPage : ContentPage
         Shell.SetNavBarIsVisible(this, !btnGoToLoginPage.IsVisible);
     }
 
-    protected override void OnNavigatedTo(NavigatedToEventArgs args)
+    protected override async void OnNavigatedTo(NavigatedToEventArgs args)
     {
         base.OnNavigatedTo(args);
       
         //check for location permission
-        if (Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>().ConfigureAwait(false).GetAwaiter().GetResult() != PermissionStatus.Granted)
+        if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() != PermissionStatus.Granted)
         {
             //Request permission
             var res = Permissions.RequestAsync<Permissions.LocationWhenInUse>().ConfigureAwait(false);
