@@ -188,7 +188,8 @@ public class IncrementalLoadingCollection<TSource, TItem> : ObservableCollection
                 try
                 {
                     IsLoading = true;
-                    data = await LoadDataAsync(_cancellationToken);
+                    var loaded = await LoadDataAsync(_cancellationToken);
+                    data = (loaded.Item1, loaded.Item2?.ToList());
                 }
                 catch (OperationCanceledException) { }
                 catch (Exception e) when (OnError is not null)
