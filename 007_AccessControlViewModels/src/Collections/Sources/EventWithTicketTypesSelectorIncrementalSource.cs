@@ -33,8 +33,8 @@ public class EventWithTicketTypesSelectorIncrementalSource : IIncrementalSource<
 			return (0, Enumerable.Empty<EventViewModel>());
 		}
 
-		// One task per event, created lazily. The lookups run only when the returned sequence is
-		// enumerated, and they run again on every enumeration.
+		// One task per event, created lazily. The lookups run once, one event at a time, as the
+		// tasks are awaited below.
 		var eventsWithAdditionalInformationTasks = eventsResponse.Value.data.Select(async e =>
 		{
 			var ticketTypesResponse = await _eventService.GetTicketTypesAsync(cancellationToken);
@@ -63,6 +63,12 @@ public class EventWithTicketTypesSelectorIncrementalSource : IIncrementalSource<
 			};
 		});
 
-		return eventsResponse.IsSuccess ? (eventsResponse.Value.totalCount, eventsWithAdditionalInformationTasks.Select(t => t.Result)) : (0, Enumerable.Empty<EventViewModel>());
+		var eventsWithAdditionalInformation = new List<EventViewModel>();
+		foreach (var eventWithAdditionalInformationTask in eventsWithAdditionalInformationTasks)
+		{
+			eventsWithAdditionalInformation.Add(await eventWithAdditionalInformationTask);
+		}
+
+		return eventsResponse.IsSuccess ? (eventsResponse.Value.totalCount, eventsWithAdditionalInformation.AsEnumerable()) : (0, Enumerable.Empty<EventViewModel>());
 	}
 }
