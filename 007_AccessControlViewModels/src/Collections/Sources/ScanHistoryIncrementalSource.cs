@@ -34,12 +34,12 @@ public class ScanHistoryIncrementalSource : IIncrementalSource<BarcodeScanHistor
 		var downloadedEvents = await _eventManagementService.GetEventsAsync(cancellationToken);
 		var scansResult = await _localScanService.GetLastScansAsync(pageIndex, pageSize, Barcode, false, false, null, null, null, null, cancellationToken: cancellationToken);
 
-		// The projection is deferred, so a scan with no EventId throws when the caller enumerates.
+		// The projection is deferred, so a scan with no EventId gets the default id and no venue time zone.
 		var data = scansResult.Item2.Select(x => new BarcodeScanHistoryItemViewModel
 		{
 			Barcode = x.Barcode,
-			EventId = x.EventId!.Value,
-			ScanDate = x.ScanDate.ConvertGMTDateToTimeZone(downloadedEvents?.FirstOrDefault(e => e.Id == x.EventId!.Value)?.VenueTimeZone ?? string.Empty),
+			EventId = x.EventId.GetValueOrDefault(),
+			ScanDate = x.ScanDate.ConvertGMTDateToTimeZone(downloadedEvents?.FirstOrDefault(e => e.Id == x.EventId)?.VenueTimeZone ?? string.Empty),
 			ScanResult = x.ScanResultType,
 			Area = x.AreaName,
 			Entrance = x.EntranceName,
