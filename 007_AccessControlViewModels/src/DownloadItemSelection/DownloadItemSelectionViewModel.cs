@@ -268,34 +268,31 @@ public partial class DownloadItemSelectionViewModel
     [RelayCommand]
     private async Task ClearAllAsync()
     {
-        await Task.Run(async () =>
+        try
         {
-            try
+            using (this.Loading())
             {
-                using (this.Loading())
-                {
-                    // The selection is snapshotted before the awaits below, so the ids to sync are
-                    // those present when the clear began.
-                    List<object> selectedItems = [.. this._events];
-                    // Pending scans for the selected events are synced before anything is deleted.
-                    await this.PrepareEventDeletion(selectedItems.OfType<EventSelectionItemViewModel>().Select(w => (long)w.ShowCode));
-                    // Both the area configuration and the events are removed, because a selection
-                    // is either one or the other.
-                    await this._eventRemovalService.ClearAreaConfigurationAsync();
-                    await this._eventRemovalService.ClearAllEventsAsync();
+                // The selection is snapshotted before the awaits below, so the ids to sync are
+                // those present when the clear began.
+                List<object> selectedItems = [.. this._events];
+                // Pending scans for the selected events are synced before anything is deleted.
+                await this.PrepareEventDeletion(selectedItems.OfType<EventSelectionItemViewModel>().Select(w => (long)w.ShowCode));
+                // Both the area configuration and the events are removed, because a selection
+                // is either one or the other.
+                await this._eventRemovalService.ClearAreaConfigurationAsync();
+                await this._eventRemovalService.ClearAllEventsAsync();
 
-                    this._events.Clear();
+                this._events.Clear();
 
-                    await this.OnEventConfigurationChangedAsync(CancellationToken.None);
-                }
+                await this.OnEventConfigurationChangedAsync(CancellationToken.None);
             }
-            catch (Exception ex)
-            {
-                // If removal throws before the clear, the list is left as it was and only the log
-                // records it.
-                this._logger.LogError(ex, "Error while bulk deleting events.");
-            }
-        });
+        }
+        catch (Exception ex)
+        {
+            // If removal throws before the clear, the list is left as it was and only the log
+            // records it.
+            this._logger.LogError(ex, "Error while bulk deleting events.");
+        }
     }
 
     [RelayCommand]
