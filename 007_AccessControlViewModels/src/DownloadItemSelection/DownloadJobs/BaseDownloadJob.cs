@@ -61,7 +61,7 @@ public abstract partial class BaseDownloadJob : ObservableObject, IDownloadJob
     {
         if (PerformRetryAsync != null)
         {
-            PerformRetryAsync();
+            await PerformRetryAsync();
         }
     }
 
