@@ -46,7 +46,7 @@ public class DownloadAreaHandler : IDownloadHandler
 
         // Runs one at a time, so a retry waits for a running pass to finish instead of
         // interleaving steps with it.
-        _semaphoreSlim.Wait();
+        await _semaphoreSlim.WaitAsync();
 
         try
         {
