@@ -38,6 +38,9 @@ public class DownloadAreasJob : BaseDownloadJob
         DownloadPercentage = 0;
         InstallPercentage = 0;
 
+        try
+        {
+
         using var scope = _serviceScopeFactory.CreateScope();
 
         var downloadService = scope.ServiceProvider.GetRequiredService<IEventDownloadService>();
@@ -72,7 +75,7 @@ public class DownloadAreasJob : BaseDownloadJob
             return;
         }
 
-        // If cancellation was requested, nothing is saved and the status stays InProgress.
+        // If cancellation was requested, nothing is saved and the status becomes Failed.
         if (!cancellationToken.IsCancellationRequested)
         {
             await installService.SaveAreaConfigurationAsync(areaConfiguration, cancellationToken);
@@ -90,6 +93,14 @@ public class DownloadAreasJob : BaseDownloadJob
             }
 
             Status = JobStatus.Failed;
+        }
+        }
+        finally
+        {
+            if (Status == JobStatus.InProgress)
+            {
+                Status = JobStatus.Failed;
+            }
         }
     }
 
