@@ -98,7 +98,7 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
             using var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 
             // Register a callback to cancel this source when the original token is canceled.
-            cancellationToken.Register(() => linkedCts.Cancel());
+            using CancellationTokenRegistration registration = cancellationToken.Register(() => linkedCts.Cancel());
 
             try
             {
@@ -325,7 +325,7 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
             // Download and install both observe this token, so a cancellation from the caller
             // stops either phase.
             using var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-            cancellationToken.Register(() => linkedCts.Cancel());
+            using CancellationTokenRegistration registration = cancellationToken.Register(() => linkedCts.Cancel());
 
             // Create a new scope since this VM is singleton
             using (IServiceScope downloadScope = _serviceScopeFactory.CreateScope())
@@ -354,11 +354,13 @@ namespace AccessControl.ViewModels.DownloadItemSelection.DownloadJobs
                 throw new InvalidOperationException(Download.Error_DownloadScans_Empty);
             }
 
-            // The scans are saved through the install service that step 1 resolved.
+            // The scans are saved through an install service resolved from a new scope.
+            using IServiceScope installScope = _serviceScopeFactory.CreateScope();
+            IEventInstallService scanInstallService = installScope.ServiceProvider.GetRequiredService<IEventInstallService>();
             await Task.Run(async () =>
                 {
                     Console.WriteLine($"Scans install started at {stopwatch.Elapsed}");
-                    await eventInstallService.SaveScansAsync(downloadedEvent.Scans, _barcodes, linkedCts.Token)
+                    await scanInstallService.SaveScansAsync(downloadedEvent.Scans, _barcodes, linkedCts.Token)
                         .ConfigureAwait(false);
                     InstallProgress(_installIncrements.installScanContribution);
                     linkedCts.Token.ThrowIfCancellationRequested();
