@@ -42,7 +42,7 @@ public class DownloadEventsHandler : IDownloadHandler
     {
         var parallelOptions = new ParallelOptions() { MaxDegreeOfParallelism = 3, CancellationToken = _cancellationToken };
         // One pass at a time. A retry asked for during a pass waits until that pass ends.
-        _semaphoreSlim.Wait();
+        await _semaphoreSlim.WaitAsync();
         try
         {
             _cancellationToken.ThrowIfCancellationRequested();
