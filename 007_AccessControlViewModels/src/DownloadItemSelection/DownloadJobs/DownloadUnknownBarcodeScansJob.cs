@@ -44,8 +44,8 @@ public class DownloadUnknownBarcodeScansJob : BaseDownloadJob
         {
 	        NumberOfItems = result.Value.Count;
             DownloadPercentage = 100;
-            // If cancellation comes after the download, the install is skipped and Status stays
-            // InProgress. The handler then stops this job, and later passes do not pick it up.
+            // If cancellation comes after the download, the install is skipped and Status is set
+            // to Cancelled, so the job does not stay in progress.
             if (!cancellationToken.IsCancellationRequested)
 	        {
                 var installResult = await installService.InstallUnknownBarcodeScansAsync(result.Value, cancellationToken);
@@ -59,6 +59,10 @@ public class DownloadUnknownBarcodeScansJob : BaseDownloadJob
                     Status = JobStatus.Failed;
                 }
 	        }
+            else
+            {
+                Status = JobStatus.Cancelled;
+            }
         }
         else
         {
