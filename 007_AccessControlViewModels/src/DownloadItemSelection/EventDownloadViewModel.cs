@@ -1,5 +1,6 @@
 using AccessControl.Core.Providers.Interfaces;
 using AccessControl.Core.Services.Interfaces;
+using AccessControl.Resources;
 using AccessControl.ViewModels.Abstractions;
 using AccessControl.ViewModels.DownloadItemSelection.DownloadJobs;
 using AccessControl.ViewModels.DownloadItemSelection.Model;
@@ -96,7 +97,13 @@ public partial class EventDownloadViewModel : PageViewModel<DownloadViewModelIni
 
     protected async override Task HandleInitializeAsync(DownloadViewModelInitArgs args, CancellationToken cancellationToken = default)
     {
-        InitAndStartDownloads(args, cancellationToken);
+        // The downloads go on after initialization, so the page shows their progress. A failure
+        // is logged and shown as a failed initialization is.
+        _ = InitAndStartDownloads(args, cancellationToken).ContinueWith(async failed =>
+        {
+            _logger.LogError(failed.Exception, "Failed to start the downloads");
+            await AlertAsync(Shared.Error_Title, Shared.ApplicationException);
+        }, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     /// <summary>
