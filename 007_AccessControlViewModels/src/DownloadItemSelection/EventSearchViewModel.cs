@@ -63,6 +63,7 @@ public partial class EventSearchViewModel : PageViewModelWithCancellation<Empty>
     public ObservableCollection<object> SelectedEvents { get; set; } = new();
 
     [ObservableProperty]
+    [NotifyCanExecuteChangedFor(nameof(SelectAllEventsCommand))]
     private bool _isAllEventsSelected;
 
     [ObservableProperty]
@@ -214,6 +215,7 @@ public partial class EventSearchViewModel : PageViewModelWithCancellation<Empty>
             // CanSelectAll is computed, so its change is raised by hand whenever Total changes.
             HasNoEvents = Events.Total == 0;
             OnPropertyChanged(nameof(CanSelectAll));
+            SelectAllEventsCommand.NotifyCanExecuteChanged();
         }
     }
 
