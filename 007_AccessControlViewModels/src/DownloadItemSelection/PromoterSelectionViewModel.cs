@@ -83,12 +83,6 @@ public partial class PromoterSelectionViewModel : PageViewModelWithCancellation<
         var builder = new InfiniteScrollViewModelBuilder<Result<PromoterSearchReponseDto>, PromoterDto, PromoterSearchResultItemViewModel>(_schedulerProvider);
 
         InfiniteScrollViewModel = builder
-            .OnThresholdReached(() =>
-            {
-                // Clearing the selection publishes PromoterSearchViewBackRequested with null
-                // through OnSelectedPromoterChanged.
-                SelectedPromoter = null;
-            })
             .WithTokenFactory(() => ActiveCancellationToken.Value)
             .Fetch(token => _promoterService
                 .SearchPromotersAsync(_selectedPartnerSite?.Id ?? 0, _searchTerm, builder.PageIndex, _options.Value.PagingOptions.PageSize, token))
