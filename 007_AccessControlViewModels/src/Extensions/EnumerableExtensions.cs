@@ -79,7 +79,7 @@ internal class WatchState<T>
         var newList = items.ToList();
         IEnumerable<T> currentState = Enumerable.Empty<T>();
         IEnumerable<T> previousState = Enumerable.Empty<T>();
-        if (newList.Count != _snapshot.Count)
+        if (newList.Count != _snapshot.Count || newList.Except(_snapshot).Any() || _snapshot.Except(newList).Any())
         {
             // Except uses set semantics, so duplicates collapse and each added or removed item
             // appears once.
