@@ -83,19 +83,19 @@ public class InfiniteScrollViewModel<TFetchedResult, TSourceItem, TListItem> : O
     public RelayCommand ThresholdReachedCommand => _thresholdReachedCommand ??= new RelayCommand(
         async () =>
         {
-            _isLoading = true;
+            IsLoading = true;
             try
             {
                 PageIndex++;
                 OnThresholdReached?.Invoke();
-                // The fetch runs on a thread-pool thread, and DoFetch sends its IsLoading changes
-                // back to the main thread.
-                await Task.Run(async () => { await DoFetch(); });
+                // The fetch runs on the calling thread, and DoFetch sends its IsLoading changes
+                // to the main thread.
+                await DoFetch();
             }
             finally
             {
 
-                _isLoading = false;
+                IsLoading = false;
             }
 
         }, () => !_isLoading && _pageIndex < _totalPages);
@@ -153,7 +153,7 @@ public class InfiniteScrollViewModel<TFetchedResult, TSourceItem, TListItem> : O
         _schedulerProvider.ScheduleOnMainThread(() => { IsLoading = true; });
 
         // Lets only one fetch run at a time, so items from two pages never interleave in _items.
-        _semaphoreSlim.Wait();
+        await _semaphoreSlim.WaitAsync();
 
         try
         {
