@@ -79,13 +79,13 @@ public class AreaScanConfiguration : ScanConfiguration
         get
         {
             // Returns an empty list unless both Ids are set. Otherwise it blocks on the service on
-            // every read.
+            // every read, run off the calling thread so a read on the UI thread cannot deadlock.
             if (!AreaId.HasValue || !EntranceId.HasValue)
             {
                 return new List<Event>();
             }
             
-            var events = _areaConfigurationService.GetEventsAsync(AreaId.Value, EntranceId.Value, CancellationToken.None).Result;
+            var events = Task.Run(() => _areaConfigurationService.GetEventsAsync(AreaId.Value, EntranceId.Value, CancellationToken.None)).Result;
 
             return events;
         }
