@@ -108,9 +108,10 @@ public class EventScanConfiguration : ScanConfiguration
             else
             {
                 var eventIds = Events?.Select(e => e.Id);
-                // Keeps only selected Ids that are still downloaded. This can leave an empty list,
-                // which is not treated as null.
-                Events = eventIds == null ? null : _downloadedEvents.Where(e => eventIds.Contains(e.Id)).ToList();
+                // Keeps only selected Ids that are still downloaded. An empty result falls back to null,
+                // so all downloaded events apply.
+                var keptEvents = eventIds == null ? null : _downloadedEvents.Where(e => eventIds.Contains(e.Id)).ToList();
+                Events = keptEvents?.Count > 0 ? keptEvents : null;
             }
         }
         else
