@@ -83,9 +83,9 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
         
     protected override Task HandleInitializeAsync(Empty args, CancellationToken cancellationToken = default)
     {
-        RefreshStatuses();
+        _timer.Stop();
         
-        return Task.CompletedTask;
+        return Task.Run(RefreshStatusesCore);
     }
 
     protected override void HandleDeactive()
@@ -107,6 +107,12 @@ public partial class SystemStatusViewModel : PageViewModel<Empty>
         // tick.
         _timer.Stop();
 
+        // The checks block, so they run off the calling thread.
+        _ = Task.Run(RefreshStatusesCore);
+    }
+
+    private void RefreshStatusesCore()
+    {
         try
         {
             // Runs all checks in parallel and blocks until every one has finished. An exception
