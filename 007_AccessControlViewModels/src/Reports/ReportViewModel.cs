@@ -31,6 +31,8 @@ public abstract partial class ReportViewModel : PageViewModelWithCancellation<Em
 
     private IDisposable? _reloadObserver;
 
+    private int _activationVersion;
+
     /// <summary>
     /// Changing the filter also refreshes IsAllSelected and IsTodaySelected, which read it.
     /// </summary>
@@ -86,8 +88,13 @@ public abstract partial class ReportViewModel : PageViewModelWithCancellation<Em
     protected override async void HandleActivate()
     {
         base.HandleActivate();
+        var activation = ++_activationVersion;
         // The configuration reloads before the command checks below, since they read it.
         await ScanConfiguration.ReloadAsync(false);
+        if (activation != _activationVersion)
+        {
+            return;
+        }
         OnPropertyChanged(nameof(ScanConfiguration));
         SelectAreaCommand.NotifyCanExecuteChanged();
         SelectEntranceCommand.NotifyCanExecuteChanged();
@@ -116,9 +123,10 @@ public abstract partial class ReportViewModel : PageViewModelWithCancellation<Em
     protected override void HandleDeactive()
     {
         base.HandleDeactive();
-        // Stops reloads while the page is inactive. Assumes HandleActivate has already created the
-        // subscription.
-        _reloadObserver!.Dispose();
+        // Stops reloads while the page is inactive. The subscription may not exist yet if
+        // HandleActivate is still awaiting the configuration reload.
+        _activationVersion++;
+        _reloadObserver?.Dispose();
         _reloadObserver = null;
     }
 
