@@ -49,9 +49,8 @@ public class MultipleBarcodeScanRequestedHandler : BarcodeScanRequestHandlerBase
             // received.
             var formattedBarcode = await ApplyMaxBarcodeCharactersOption(code);
             var result = await ScanBarcodeAsync(formattedBarcode, request.EventId, request.AreaId, request.EntranceId, request.ScanMode, cancellationToken);
-            // Dictionary.Add throws on a duplicate key, so a batch with the same code twice throws
-            // at the second occurrence.
-            results.Add(code, result.ValueOrDefault);
+            // A code that appears twice in a batch keeps the result of its last occurrence.
+            results[code] = result.ValueOrDefault;
             noError &= result.IsSuccess;
             allSuccess &= result.IsSuccess && result.Value.ResultType.IsSuccess;
         }
