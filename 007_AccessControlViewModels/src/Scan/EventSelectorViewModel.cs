@@ -114,6 +114,7 @@ public partial class EventSelectorViewModel : PageViewModel<EventSelectorViewMod
         OnPropertyChanged(nameof(IsAllSelected));
 
         // Refreshes run on the main thread. Concat runs them one at a time, in order.
+        _fetchObserver?.Dispose();
         _fetchObserver = _schedulerProvider
                 .ObserveOnMainThread(observer)
                 .Select(_ => Observable.FromAsync(async () =>
