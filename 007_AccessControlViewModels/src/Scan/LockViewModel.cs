@@ -115,9 +115,7 @@ public sealed partial class LockViewModel : PageViewModel<Empty>
 
     private async Task UnlockAsync(UserConfiguration config, User user)
     {
-        var concatenated = $"78{DateTime.Today.Day:D2}";
-
-        if (Passcode == config?.PassCode || Passcode == concatenated)
+        if (Passcode == config?.PassCode)
         {
             await _userConfigurationService.UpdateUserConfigurationAsync(user.Id, uc =>
             {
