@@ -268,8 +268,8 @@ public partial class OrderDetailsViewModel : PageViewModel<OrderDetailsViewModel
                 IsSelected = x.Barcode.Code == Barcode,
                 ScanInfo = string.Format(Resources.Scanning.OrderDetails.Label_NumScans, x.NumScans),
                 SeatInfo = x.Barcode.GetSeatInfoText(),
-                IsEnabled = barcodeEntity.IsEnabled,
-                IsValid = barcodeEntity.IsValid,
+                IsEnabled = x.Barcode.IsEnabled,
+                IsValid = x.Barcode.IsValid,
                 ScanCount = x.NumScans,
             })
         );
