@@ -56,9 +56,9 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
             Core.Models.Scan, 
             ScanHistoryItemViewModel>(_schedulerProvider);
 
-        // Events are loaded once, here. The Map step takes each scan's venue time zone from this
-        // list, so a scan whose event is not in it gets a null time zone.
-        var downloadedEvents = eventManagementService.GetEventsAsync().Result;
+        // Events are loaded once, starting here, and each fetch waits for them. The Map step takes
+        // each scan's venue time zone from this list, so a scan whose event is not in it gets a null time zone.
+        var downloadedEventsTask = eventManagementService.GetEventsAsync();
 
 
         // Whichever conversion fails leaves its variable null, so its event-id or area/entrance
@@ -68,7 +68,10 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
         // The token factory is called per fetch, so every page request uses the page's current
         // ActiveCancellationToken.
         InfiniteScrollViewModel = builder.WithTokenFactory(() => ActiveCancellationToken.Value)
-            .Fetch(token => localScanService.GetLastScansAsync(
+            .Fetch(async token =>
+            {
+                await downloadedEventsTask;
+                return await localScanService.GetLastScansAsync(
                 pageIndex: builder.PageIndex, 
                 pageSize: _historyOptions.Value.PagingOptions.PageSize, 
                 barcode: null, 
@@ -78,13 +81,14 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
                 areaId: areaScanConfiguration?.AreaId,
                 entranceId: areaScanConfiguration?.EntranceId,
                 afterDate: DateTime.Now.ConvertToGMT().AddHours(-1),
-                cancellationToken: token))
+                cancellationToken: token);
+            })
             .Map(sourceItem =>
             {
                 var scanResultViewModel = new ScanHistoryItemViewModel
                 {
                     Barcode = sourceItem.Barcode,
-                    ScanDate = sourceItem.ScanDate.ConvertGMTDateToTimeZone(downloadedEvents?.FirstOrDefault(e => e.Id == sourceItem.EventId)?.VenueTimeZone),
+                    ScanDate = sourceItem.ScanDate.ConvertGMTDateToTimeZone(downloadedEventsTask.Result?.FirstOrDefault(e => e.Id == sourceItem.EventId)?.VenueTimeZone),
                     EventId = sourceItem.EventId,
                     ScanResult = sourceItem.ScanResultType,
                     Area = sourceItem.AreaName,
