@@ -150,10 +150,10 @@ public partial class ScanPageSettingsViewModel : ObservableObject
 
     public void ChangeToSelectedScanMode(DorvoTia.Scanning.Models.ScanMode scanMode)
     {
-        // If pass-out is not allowed and the current mode is PassOut, this forces PassIn and
+        // If pass-out is not allowed and PassOut is requested, this forces PassIn and
         // ignores the requested mode. For example, requesting PassOut leaves PassIn set.
         if (ScanConfiguration?.IsPassOutAvailable == false &&
-            ScanConfiguration.ScanMode == DorvoTia.Scanning.Models.ScanMode.PassOut)
+            scanMode == DorvoTia.Scanning.Models.ScanMode.PassOut)
         {
             ScanConfiguration.ScanMode = DorvoTia.Scanning.Models.ScanMode.PassIn;
             return;
