@@ -343,7 +343,7 @@ public sealed partial class ScanningHubViewModel : PageViewModel<Empty>
         var user = await _appSettingsService.GetUserAsync();
         var userConfiguration = await _userConfigurationService.GetUserConfigurationAsync(user.Id);
 
-        this._maxBarcodeCharacters = (int)userConfiguration?.MaxBarcodeCharacters;
+        this._maxBarcodeCharacters = userConfiguration?.MaxBarcodeCharacters ?? int.MaxValue;
         this.UseFrontCamera = userConfiguration?.UseFrontCamera ?? false;
         this.ScanModeLocked = userConfiguration?.ScanModeLocked ?? false;
         this.UseNfc = userConfiguration?.UseNfc ?? false;
