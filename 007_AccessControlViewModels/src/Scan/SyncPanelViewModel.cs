@@ -87,7 +87,7 @@ public partial class SyncPanelViewModel : ObservableObject
         if (lastSync != null)
         {
             // Only the date is restored at startup; LastSyncSuccess keeps its default.
-            LastSyncDate = lastSync.SyncDate;
+            LastSyncDate = lastSync.SyncDate.ToLocalTime();
         }
     }
 
