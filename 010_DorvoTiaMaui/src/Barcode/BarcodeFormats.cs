@@ -74,6 +74,7 @@ namespace DorvoTia.Maui.Barcode
             BarcodeFormat.UpcEanExtension |
             BarcodeFormat.Msi |
             BarcodeFormat.Plessey |
-            BarcodeFormat.Imb;
+            BarcodeFormat.Imb |
+            BarcodeFormat.PharmaCode;
     }
 }
