@@ -116,6 +116,8 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
     {
         // Use cases are unbound before the preview view is disposed.
         Suspend();
+        _cameraExecutor?.Shutdown();
+        _cameraExecutor = null;
         platformView.Dispose();
         base.DisconnectHandler(platformView);
     }
