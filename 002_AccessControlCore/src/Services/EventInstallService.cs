@@ -52,7 +52,7 @@ public async Task<Result> InstallUnknownBarcodeScansAsync(ICollection<ScanDto> s
 		{
 			if (unknownBarcodeScansTran != null)
 			{
-				await unknownBarcodeScansTran.RollbackAsync(cancellationToken);
+				await unknownBarcodeScansTran.RollbackAsync(CancellationToken.None);
 			}
 
 			// Rethrowing after rollback lets the outer handler log the error and turn it into a
