@@ -100,7 +100,8 @@ public class ScanTests
     [Fact]
     public void ViewOrderModeOpensTheOrderDetailsOfTheScannedTicketAndValidatesTheSelectedOnes()
     {
-        using var app = Steps.Downloaded("Winter Concert");
+        using var app = RunningApp.SignedIn(seed => seed.Events[0].Barcodes.Single(b => b.Barcode == "7000002").IsEnabled = false);
+        app.Try(() => { app.AddEvents("Winter Concert"); app.DownloadAndStartScanning(); });
         var hub = app.ViewModel<ScanningHubViewModel>();
         // The order search opens only with a code to search for: it is no tab of the scanning section.
         Assert.Equal(["Scanning", "ScanHistory"], app.Device.Main.Invoke(() => ((IShellItemController)app.Device.Shell.CurrentItem).GetItems().Select(tab => tab.CurrentItem.Route).ToList()));
@@ -114,7 +115,9 @@ public class ScanTests
         Assert.Equal(["7000001", "7000002", "7000003"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode).Order());
         Assert.Empty(app.Database().Scans.Where(s => s.BarcodeMatched == "7000001"));
         // The page shows the show, the order and its tickets.
-        app.WaitFor(() => new[] { "Winter Concert", "Ms Ann Lee", "LS1 1AA", "5001", "7000001", "7000002", "7000003", "Validate In" }.All(app.Screen().Contains));
+        app.WaitFor(() => new[] { "Winter Concert", "Ms Ann Lee", "LS1 1AA", "5001", "£60.00", "7000001", "7000002", "7000003", "Validate In" }.All(app.Screen().Contains));
+        // Each ticket shows its own state, not that of the code that opened the order.
+        Assert.Equal(["7000001:True", "7000002:False", "7000003:True"], order.InfiniteScrollViewModel.Items.Select(b => b.Barcode + ":" + b.IsEnabled).Order());
 
         Assert.True(app.Device.Tap("7000003"));
         Assert.True(app.Device.Tap("Validate In"));
