@@ -35,8 +35,9 @@ internal class SchedulerProvider : ISchedulerProvider
 
 	public IObservable<T> ObserveOnMainThread<T>(IObservable<T> observable)
 	{
-		// Off the main thread, blocks until the dispatcher's synchronization context is available, so items from the
-		// returned observable are delivered on the main thread.
+		// On the main thread its own synchronization context is taken; off it, this blocks until
+		// the dispatcher's context is available. Either way, items from the returned observable
+		// are delivered on the main thread.
 		var dispatcher = Microsoft.Maui.Controls.Application.Current.Dispatcher;
 		var syncContext = !dispatcher.IsDispatchRequired && System.Threading.SynchronizationContext.Current != null
 			? System.Threading.SynchronizationContext.Current
