@@ -57,7 +57,8 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
             ScanHistoryItemViewModel>(_schedulerProvider);
 
         // Events are loaded once, starting here, and each fetch waits for them. The Map step takes
-        // each scan's venue time zone from this list, so a scan whose event is not in it gets a null time zone.
+        // each scan's venue time zone from this list, so a scan whose event is not in it gets a
+        // null time zone.
         var downloadedEventsTask = eventManagementService.GetEventsAsync();
 
 
@@ -72,16 +73,16 @@ public sealed partial class ScanHistoryViewModel : PageViewModelWithCancellation
             {
                 await downloadedEventsTask;
                 return await localScanService.GetLastScansAsync(
-                pageIndex: builder.PageIndex, 
-                pageSize: _historyOptions.Value.PagingOptions.PageSize, 
-                barcode: null, 
-                distinctedBarcodes: true, 
-                distinctedEventInBarcode: true,
-                eventIds: eventScanConfiguration?.Events?.Select(e => e.Id).ToArray(),
-                areaId: areaScanConfiguration?.AreaId,
-                entranceId: areaScanConfiguration?.EntranceId,
-                afterDate: DateTime.Now.ConvertToGMT().AddHours(-1),
-                cancellationToken: token);
+                    pageIndex: builder.PageIndex, 
+                    pageSize: _historyOptions.Value.PagingOptions.PageSize, 
+                    barcode: null, 
+                    distinctedBarcodes: true, 
+                    distinctedEventInBarcode: true,
+                    eventIds: eventScanConfiguration?.Events?.Select(e => e.Id).ToArray(),
+                    areaId: areaScanConfiguration?.AreaId,
+                    entranceId: areaScanConfiguration?.EntranceId,
+                    afterDate: DateTime.Now.ConvertToGMT().AddHours(-1),
+                    cancellationToken: token);
             })
             .Map(sourceItem =>
             {
