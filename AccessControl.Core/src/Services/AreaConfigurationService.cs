@@ -129,8 +129,6 @@ namespace AccessControl.Core.Services
             // once, with its ticket types loaded.
             return await _appDbContext.EntranceRestrictions
                 .AsNoTracking()
-                .Include(x => x.Event)
-                .ThenInclude(x => x.TicketTypes)
                 .Where(x => x.EntranceId == entranceId)
                 .Select(s => s.Event)
                 .Distinct()
