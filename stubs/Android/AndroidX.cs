@@ -59,6 +59,8 @@ namespace AndroidX.Camera.Core
     public interface IPlaneProxy
     {
         Java.Nio.ByteBuffer Buffer { get; }
+
+        int RowStride { get; }
     }
 
     public sealed class Preview : UseCase

@@ -336,18 +336,20 @@ public sealed class HostDevice
             return false;
         }
 
-        // A grey frame (YUV 4:2:0) of 640 by 480 showing the code.
+        // A grey frame (YUV 4:2:0) of 640 by 480 showing the code, its rows padded to 704 bytes as
+        // many cameras align them.
+        const int rowStride = 704;
         var matrix = new ZXing.MultiFormatWriter().encode(code, format, 640, 480);
-        var luminance = new byte[640 * 480 * 3 / 2];
+        var luminance = new byte[rowStride * 480 * 3 / 2];
         for (var y = 0; y < 480; y++)
         {
             for (var x = 0; x < 640; x++)
             {
-                luminance[y * 640 + x] = matrix[x, y] ? (byte)0 : (byte)255;
+                luminance[y * rowStride + x] = matrix[x, y] ? (byte)0 : (byte)255;
             }
         }
 
-        var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480) };
+        var frame = new DorvoTia.Maui.Camera.Analysis.FramePixelBuffer { Data = Java.Nio.ByteBuffer.Wrap(luminance), Size = new Size(640, 480), RowStride = rowStride };
         // Delivered as Scan delivers a broadcast, so the page the code opens is still shown when printed.
         Deliver(() => Task.Run(() => handler.FrameReady?.Invoke(handler, new DorvoTia.Maui.Camera.Controls.CameraViewFrameEventArgs(frame))).Wait());
         return true;

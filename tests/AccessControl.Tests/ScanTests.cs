@@ -299,7 +299,7 @@ public class ScanTests
     }
 
     [Fact]
-    public void CameraTurnedOnReadsACode128FrameAndScansIt()
+    public void CameraTurnedOnReadsCode128AndQrFramesAndScansThem()
     {
         using var app = Steps.Downloaded("Winter Concert");
         var hub = app.ViewModel<ScanningHubViewModel>();
@@ -312,5 +312,9 @@ public class ScanTests
 
         ScanAndWaitForFeedback(app, () => Assert.True(app.Device.Camera("7000001", ZXing.BarcodeFormat.CODE_128)));
         Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000001").ScanResultType);
+
+        // A QR code is read from every row, so rows padded past the frame's width must be stepped over.
+        ScanAndWaitForFeedback(app, () => Assert.True(app.Device.Camera("7000003")));
+        Assert.Equal("success", app.Database().Scans.Single(s => s.BarcodeMatched == "7000003").ScanResultType);
     }
 }

@@ -39,8 +39,8 @@ public class ZXingBarcodeReader : IBarcodeReader
         var height = (int)image.Size.Height;
 
         LuminanceSource source = null!;
-        // The whole frame is scanned without cropping.
-        source = new ByteBufferYUVLuminanceSource(image.Data, with, height, 0, 0, with, height);
+        // The whole frame is scanned without cropping; rows are read a row stride apart.
+        source = new ByteBufferYUVLuminanceSource(image.Data, image.RowStride, height, 0, 0, with, height);
 
         if (Options.Multiple)
         {

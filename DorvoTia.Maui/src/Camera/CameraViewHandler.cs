@@ -163,11 +163,12 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
                 .Build();
             _imageAnalysis.SetAnalyzer(
                 _cameraExecutor!,
-                new FrameAnalyzer((buffer, size) =>
+                new FrameAnalyzer((buffer, size, rowStride) =>
                     FrameReady?.Invoke(this, new CameraViewFrameEventArgs(new FramePixelBuffer()
                     {
                         Data = buffer,
-                        Size = size
+                        Size = size,
+                        RowStride = rowStride
                     })))
             );
             // The bound use cases follow the owner's lifecycle from here on.
@@ -203,17 +204,17 @@ public class CameraViewHandler : ViewHandler<CameraView, PreviewView>
     }
 }
 
-class FrameAnalyzer(Action<Java.Nio.ByteBuffer, _Size> callback) : Java.Lang.Object, ImageAnalysis.IAnalyzer
+class FrameAnalyzer(Action<Java.Nio.ByteBuffer, _Size, int> callback) : Java.Lang.Object, ImageAnalysis.IAnalyzer
 {
-    readonly Action<Java.Nio.ByteBuffer, _Size> _frameCallback = callback;
+    readonly Action<Java.Nio.ByteBuffer, _Size, int> _frameCallback = callback;
 
     public void Analyze(IImageProxy image)
     {
         // Only plane 0 is passed on; in the default YUV_420_888 output this is the luma plane. Its
         // row stride can exceed the width.
-        var buffer = image.GetPlanes()[0].Buffer;
+        var plane = image.GetPlanes()[0];
         var size = new _Size(image.Width, image.Height);
-        _frameCallback?.Invoke(buffer!, size);
+        _frameCallback?.Invoke(plane.Buffer!, size, plane.RowStride);
         // Closing releases the frame; CameraX delivers no further frames until it is closed.
         image.Close();
     }
