@@ -14,6 +14,8 @@ public class DownloadTests
         app.Device.Do(() => app.ViewModel<DownloadItemSelectionViewModel>().AddEventsCommand.Execute(null));
         app.WaitFor(() => app.Route.EndsWith("/EventSearch"));
         var search = app.ViewModel<EventSearchViewModel>();
+        app.WaitFor(() => search.Initialized);
+        app.Device.Do(() => search.End = new DateTime(2026, 12, 28));
         app.WaitFor(() => search.Events.Select(e => e.EventName).SequenceEqual(["Winter Concert"]));
 
         app.Device.Do(() => search.End = new DateTime(2027, 1, 31));
